@@ -53,10 +53,10 @@ namespace QualeVo.RCCP.Tuner
             if (Controller == null || Controller.Catalogs == null || Controller.Catalogs.upgrades == null) return "";
             switch (entry.slot)
             {
-                case RCCPT_CartSlot.Engine:
-                case RCCPT_CartSlot.Brake:
-                case RCCPT_CartSlot.Handling:
-                case RCCPT_CartSlot.Speed:
+                case RCCPT_CartSlot.UpgradeEngine:
+                case RCCPT_CartSlot.UpgradeBrake:
+                case RCCPT_CartSlot.UpgradeHandling:
+                case RCCPT_CartSlot.UpgradeSpeed:
                     return Controller.Catalogs.upgrades.GetDescription(entry.upgradeKind, entry.targetLevel);
                 default:
                     return "";

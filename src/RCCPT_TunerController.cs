@@ -188,7 +188,7 @@ namespace QualeVo.RCCP.Tuner
         {
             // Skips all work while closed, so a parked vehicle is only forced idle during a
             // session.
-            if (session == null || session.CurrentState == RCCPT_SessionState.Closed) return;
+            if (session == null || session.CurrentState == RCCPT_TunerSession.State.Closed) return;
 
             adapter.Update();
 
@@ -214,7 +214,7 @@ namespace QualeVo.RCCP.Tuner
         {
             // Closing on destroy brings back the HUD, the camera and the mobile setting if the
             // scene unloads mid-session.
-            if (session != null && session.CurrentState != RCCPT_SessionState.Closed)
+            if (session != null && session.CurrentState != RCCPT_TunerSession.State.Closed)
                 CloseGarageInternal(discard: true);
             if (instance == this) instance = null;
         }
@@ -297,7 +297,7 @@ namespace QualeVo.RCCP.Tuner
         /// <summary>Debug "Reset Car": clear the cart and restore the vehicle to stock.</summary>
         public void ResetVehicleToStock()
         {
-            if (session == null || session.CurrentState == RCCPT_SessionState.Closed) return;
+            if (session == null || session.CurrentState == RCCPT_TunerSession.State.Closed) return;
 
             // Clearing first and projecting after re-applies whatever the session still shows over
             // the stock car.
@@ -323,7 +323,7 @@ namespace QualeVo.RCCP.Tuner
 
         private void CloseGarageInternal(bool discard)
         {
-            if (session == null || session.CurrentState == RCCPT_SessionState.Closed) return;
+            if (session == null || session.CurrentState == RCCPT_TunerSession.State.Closed) return;
 
             RCCP_CarController exitingVehicle = session.Vehicle;
 

@@ -115,9 +115,9 @@ namespace QualeVo.RCCP.Tuner
             snapEngineRunning = vehicle.Engine != null && vehicle.Engine.engineRunning;
             // Cleared per Open so Close re-enables only what this session disabled.
             snapDisabledDamageBehaviours.Clear();
-            RCCP.SetControl(vehicle, false);
+            global::RCCP.SetControl(vehicle, false);
             if (snapEngineRunning)
-                RCCP.SetEngine(vehicle, false);
+                global::RCCP.SetEngine(vehicle, false);
 
             // No repair/reset while shopping: inert crash upgrades would otherwise keep firing
             // visuals + audio from this very screen.
@@ -223,9 +223,9 @@ namespace QualeVo.RCCP.Tuner
                     if (snapDisabledDamageBehaviours[i] != null)
                         snapDisabledDamageBehaviours[i].enabled = true;   // restore repair/reset only if WE disabled them
                 if (snapEngineRunning)
-                    RCCP.SetEngine(vehicle, true);
+                    global::RCCP.SetEngine(vehicle, true);
                 // Restores the value captured in Open, not a fixed true.
-                RCCP.SetControl(vehicle, snapCanControl);
+                global::RCCP.SetControl(vehicle, snapCanControl);
             }
             snapDisabledDamageBehaviours.Clear();
 
