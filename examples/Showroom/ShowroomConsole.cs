@@ -181,6 +181,7 @@ namespace Showroom
                     bool selectable = go.name.StartsWith("Category_") || go.name.StartsWith("PaintMode_") || go.name.StartsWith("DecalLocation_");
                     sb.Append(indent).Append('(').Append(go.name).Append(')');
                     if (label != null && label.text != "") sb.Append(" \"").Append(label.text).Append('"');
+                    else if (image != null) sb.Append(' ').Append(Rgb(image.color));
                     if (!button.IsInteractable()) sb.Append(" [disabled]");
                     if (selectable && theme != null && image != null && image.color == theme.accent) sb.Append(" [selected]");
                     sb.AppendLine();
