@@ -48,9 +48,6 @@ namespace QualeVo.RCCP.Garage
         private float fadeStart;
         private RCCPT_Category pendingCategory;
 
-        public RCCPT_PaintMode PaintMode => paintMode;
-        public RCCPT_DecalLocation DecalLocation => decalLocation;
-
         // ------------------------------------------------------------------ binding
 
         public void Bind(RCCPT_TunerSession target)
@@ -293,17 +290,8 @@ namespace QualeVo.RCCP.Garage
             switch (shownCategory)
             {
                 case RCCPT_Category.Paint:
-                    if (catalogs.paint == null) break;
-                    if (paintMode == RCCPT_PaintMode.Colors)
-                    {
-                        foreach (RCCPT_PaintCatalog.Entry e in catalogs.paint.entries)
-                        {
-                            RCCPT_CartEntry c = FromEntry(catalogs.paint, e, RCCPT_CartSlot.Paint);
-                            c.colorPayload = e.color;
-                            list.Add(c);
-                        }
-                    }
-                    else if (paintMode == RCCPT_PaintMode.Finish)
+                    if (catalogs.paint == null || paintMode == RCCPT_PaintMode.Custom) break;
+                    if (paintMode == RCCPT_PaintMode.Finish)
                     {
                         RCCPT_PaintCatalog.FinishEntry factory = new RCCPT_PaintCatalog.FinishEntry();
                         list.Add(new RCCPT_CartEntry
@@ -318,61 +306,14 @@ namespace QualeVo.RCCP.Garage
                             smoothnessPayload = factory.smoothness,
                             clearcoatPayload = factory.clearcoat
                         });
-                        foreach (RCCPT_PaintCatalog.FinishEntry f in catalogs.paint.finishes)
-                        {
-                            RCCPT_CartEntry c = FromEntry(catalogs.paint, f, RCCPT_CartSlot.PaintFinish);
-                            c.metallicPayload = f.metallic;
-                            c.smoothnessPayload = f.smoothness;
-                            c.clearcoatPayload = f.clearcoat;
-                            list.Add(c);
-                        }
                     }
+                    AddEntries(list, catalogs.paint, paintMode == RCCPT_PaintMode.Finish ? RCCPT_CartSlot.PaintFinish : RCCPT_CartSlot.Paint);
                     break;
-                case RCCPT_Category.Wheels:
-                    if (catalogs.wheels != null)
-                        foreach (RCCPT_WheelCatalog.Entry e in catalogs.wheels.entries)
-                        {
-                            RCCPT_CartEntry c = FromEntry(catalogs.wheels, e, RCCPT_CartSlot.Wheels);
-                            c.indexPayload = e.wheelIndex;
-                            list.Add(c);
-                        }
-                    break;
-                case RCCPT_Category.Spoiler:
-                    if (catalogs.spoilers != null)
-                        foreach (RCCPT_SpoilerCatalog.Entry e in catalogs.spoilers.entries)
-                        {
-                            RCCPT_CartEntry c = FromEntry(catalogs.spoilers, e, RCCPT_CartSlot.Spoiler);
-                            c.indexPayload = e.index;
-                            list.Add(c);
-                        }
-                    break;
-                case RCCPT_Category.Siren:
-                    if (catalogs.sirens != null)
-                        foreach (RCCPT_SirenCatalog.Entry e in catalogs.sirens.entries)
-                        {
-                            RCCPT_CartEntry c = FromEntry(catalogs.sirens, e, RCCPT_CartSlot.Siren);
-                            c.indexPayload = e.index;
-                            list.Add(c);
-                        }
-                    break;
-                case RCCPT_Category.Decal:
-                    if (catalogs.decals != null)
-                        foreach (RCCPT_DecalCatalog.Entry e in catalogs.decals.entries)
-                        {
-                            RCCPT_CartEntry c = FromEntry(catalogs.decals, e, DecalSlot(decalLocation));
-                            c.materialPayload = e.material;
-                            list.Add(c);
-                        }
-                    break;
-                case RCCPT_Category.Neon:
-                    if (catalogs.neons != null)
-                        foreach (RCCPT_NeonCatalog.Entry e in catalogs.neons.entries)
-                        {
-                            RCCPT_CartEntry c = FromEntry(catalogs.neons, e, RCCPT_CartSlot.Neon);
-                            c.materialPayload = e.material;
-                            list.Add(c);
-                        }
-                    break;
+                case RCCPT_Category.Wheels: AddEntries(list, catalogs.wheels, RCCPT_CartSlot.Wheels); break;
+                case RCCPT_Category.Spoiler: AddEntries(list, catalogs.spoilers, RCCPT_CartSlot.Spoiler); break;
+                case RCCPT_Category.Siren: AddEntries(list, catalogs.sirens, RCCPT_CartSlot.Siren); break;
+                case RCCPT_Category.Decal: AddEntries(list, catalogs.decals, DecalSlot(decalLocation)); break;
+                case RCCPT_Category.Neon: AddEntries(list, catalogs.neons, RCCPT_CartSlot.Neon); break;
                 case RCCPT_Category.Engine:
                     AddUpgradeLevels(list, RCCPT_Category.Engine, RCCPT_UpgradeKind.Engine, catalogs.upgrades);
                     break;
@@ -387,6 +328,34 @@ namespace QualeVo.RCCP.Garage
                     break;
             }
             return list;
+        }
+
+        /// <summary>One candidate per authored entry, carrying that entry's payload.</summary>
+        private void AddEntries(List<RCCPT_CartEntry> list, RCCPT_CatalogBase catalog, RCCPT_CartSlot slot)
+        {
+            if (catalog == null) return;
+            for (int i = 0; i < catalog.EntryCount; i++)
+            {
+                RCCPT_CatalogEntryBase entry = catalog.GetEntryAt(i);
+                // The paint catalog lists its swatches, then its finishes; each mode shows its own kind.
+                if (entry == null || (entry is RCCPT_PaintCatalog.FinishEntry) != (slot == RCCPT_CartSlot.PaintFinish)) continue;
+                RCCPT_CartEntry c = FromEntry(catalog, entry, slot);
+                switch (entry)
+                {
+                    case RCCPT_PaintCatalog.Entry paint: c.colorPayload = paint.color; break;
+                    case RCCPT_PaintCatalog.FinishEntry finish:
+                        c.metallicPayload = finish.metallic;
+                        c.smoothnessPayload = finish.smoothness;
+                        c.clearcoatPayload = finish.clearcoat;
+                        break;
+                    case RCCPT_WheelCatalog.Entry wheel: c.indexPayload = wheel.wheelIndex; break;
+                    case RCCPT_SpoilerCatalog.Entry spoiler: c.indexPayload = spoiler.index; break;
+                    case RCCPT_SirenCatalog.Entry siren: c.indexPayload = siren.index; break;
+                    case RCCPT_DecalCatalog.Entry decal: c.materialPayload = decal.material; break;
+                    case RCCPT_NeonCatalog.Entry neon: c.materialPayload = neon.material; break;
+                }
+                list.Add(c);
+            }
         }
 
         private RCCPT_CartEntry FromEntry(RCCPT_CatalogBase catalog, RCCPT_CatalogEntryBase entry, RCCPT_CartSlot slot)

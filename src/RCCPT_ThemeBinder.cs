@@ -41,7 +41,7 @@ namespace QualeVo.RCCP.Garage
             }
         }
 
-        public static Color ColorFor(RCCPT_Theme theme, RCCPT_ThemeRole role)
+        private static Color ColorFor(RCCPT_Theme theme, RCCPT_ThemeRole role)
         {
             switch (role)
             {
