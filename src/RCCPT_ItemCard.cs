@@ -76,7 +76,7 @@ namespace QualeVo.RCCP.Tuner
         public RCCPT_CartEntry Candidate { get { return candidate; } }
 
         /// <summary>
-        /// Called by RCCPT_ItemGrid for each bound entry. The card never guesses state on its
+        /// Called by RCCPT_ItemStrip for each bound entry. The card never guesses state on its
         /// own — the grid always hands in the resolved state.
         /// </summary>
         public void Bind(RCCPT_TunerSession target, RCCPT_CartEntry entry, ItemVisualState visualState)
