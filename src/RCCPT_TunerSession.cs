@@ -203,10 +203,11 @@ namespace QualeVo.RCCP.Tuner
             CurrentState = State.Closing;
 
             bool hadVehicle = vehicle != null;
-            // Previews are reverted only when discarding with something pending. Otherwise they
-            // stay on the vehicle and EndPreviewSession receives false.
-            if (hadVehicle && discardCart && (cart.Count > 0 || pendingTuningFloats.Count > 0 || pendingTuningColors.Count > 0))
+            // Previews are reverted only when discarding with something pending or a hover preview
+            // still showing; otherwise the vehicle already shows its committed state.
+            if (hadVehicle && discardCart && (cart.Count > 0 || pendingTuningFloats.Count > 0 || pendingTuningColors.Count > 0 || hoverActive))
             {
+                hoverActive = false;
                 cart.Clear();
                 pendingTuningFloats.Clear();
                 pendingTuningColors.Clear();
