@@ -23,17 +23,13 @@ namespace UnityEngine
     {
         public AudioClip clip;
         [SerializeField] float m_Volume = 1f;
-        public float pitch = 1f;
         public bool loop;
         public bool playOnAwake = true;
-        public bool mute;
-        public bool ignoreListenerPause;
         public float spatialBlend;
-        [NonSerialized] bool m_Playing, m_Paused;
-        [NonSerialized] double m_StartTime, m_PausedAt;
-        /// Stand-in only: the last clip given to PlayOneShot, its volume scale, and how many one-shots were played.
+        [NonSerialized] bool m_Playing;
+        [NonSerialized] double m_StartTime;
+        /// Stand-in only: the last clip given to PlayOneShot and how many one-shots were played.
         [NonSerialized] public AudioClip lastOneShot;
-        [NonSerialized] public float lastOneShotVolumeScale;
         [NonSerialized] public int oneShotCount;
 
         public float volume { get => m_Volume; set => m_Volume = Mathf.Clamp01(value); }
@@ -42,8 +38,8 @@ namespace UnityEngine
         {
             get
             {
-                if (!m_Playing || m_Paused) return false;
-                if (!loop && clip != null && (Time.s_Unscaled - m_StartTime) * Math.Abs(pitch) >= clip.length) m_Playing = false;
+                if (!m_Playing) return false;
+                if (!loop && clip != null && Time.s_Unscaled - m_StartTime >= clip.length) m_Playing = false;
                 return m_Playing;
             }
         }
@@ -52,17 +48,15 @@ namespace UnityEngine
         {
             if (!isActiveAndEnabled) { Debug.LogWarning("Can not play a disabled audio source"); return; }
             if (clip == null) return;
-            m_Playing = true; m_Paused = false; m_StartTime = Time.s_Unscaled;
+            m_Playing = true; m_StartTime = Time.s_Unscaled;
         }
-        public void Stop() { m_Playing = false; m_Paused = false; }
-        public void Pause() { if (m_Playing && !m_Paused) { m_Paused = true; m_PausedAt = Time.s_Unscaled; } }
-        public void UnPause() { if (m_Paused) { m_StartTime += Time.s_Unscaled - m_PausedAt; m_Paused = false; } }
+        public void Stop() => m_Playing = false;
         public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
         public void PlayOneShot(AudioClip clip, float volumeScale)
         {
             if (clip == null) { Debug.LogWarning("PlayOneShot was called with a null AudioClip."); return; }
             if (!isActiveAndEnabled) { Debug.LogWarning("Can not play a disabled audio source"); return; }
-            lastOneShot = clip; lastOneShotVolumeScale = volumeScale; oneShotCount++;
+            lastOneShot = clip; oneShotCount++;
         }
         internal override void EngineEnable() { if (playOnAwake && clip != null) Play(); }
         internal override void EngineDisable() => Stop();

@@ -19,12 +19,9 @@ namespace UnityEngine
 
         public static float time => s_InFixed ? (float)s_FixedTime : (float)s_Time;
         public static float unscaledTime => (float)s_Unscaled;
-        public static float realtimeSinceStartup => (float)s_Unscaled;
         public static float deltaTime => s_InFixed ? fixedDeltaTime : s_DeltaTime;
         public static float unscaledDeltaTime => s_UnscaledDeltaTime;
-        public static float fixedTime => (float)s_FixedTime;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static int frameCount => s_FrameCount;
         public static float timeScale
         {
             get => s_TimeScale;
@@ -41,7 +38,6 @@ namespace UnityEngine
     public class YieldInstruction { }
     public sealed class WaitForSeconds : YieldInstruction { internal readonly float m_Seconds; public WaitForSeconds(float seconds) { m_Seconds = seconds; } }
     public sealed class WaitForFixedUpdate : YieldInstruction { }
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
     public abstract class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
@@ -66,21 +62,9 @@ namespace UnityEngine
         }
         public override void Reset() { m_Until = -1; }
     }
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> m_Predicate;
-        public WaitUntil(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting => !m_Predicate();
-    }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> m_Predicate;
-        public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting => m_Predicate();
-    }
     public sealed class Coroutine : YieldInstruction
     {
-        internal enum Wait { Frame, Seconds, Fixed, EndOfFrame, Other }
+        internal enum Wait { Frame, Seconds, Fixed, Other }
         internal readonly MonoBehaviour m_Owner;
         internal readonly IEnumerator m_Root;
         internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
@@ -394,7 +378,6 @@ namespace UnityEngine
                 {
                     case WaitForSeconds w: c.m_Wait = Coroutine.Wait.Seconds; c.m_ResumeTime = Time.s_Time + w.m_Seconds; break;
                     case WaitForFixedUpdate _: c.m_Wait = Coroutine.Wait.Fixed; c.m_ResumeFixed = s_FixedSteps + 1; break;
-                    case WaitForEndOfFrame _: c.m_Wait = Coroutine.Wait.EndOfFrame; c.m_ResumeFrame = s_InFrame ? Time.s_FrameCount : Time.s_FrameCount + 1; break;
                     case Coroutine other: if (!other.m_Done) { c.m_Wait = Coroutine.Wait.Other; c.m_WaitingOn = other; } break;
                     case IEnumerator nested: c.m_Stack.Push(nested); continue;
                 }
@@ -423,7 +406,7 @@ namespace UnityEngine
                 if (c.m_Owner.m_Destroyed) { Finish(c); continue; }
                 switch (c.m_Wait)
                 {
-                    case Coroutine.Wait.Frame: case Coroutine.Wait.EndOfFrame: if (Time.s_FrameCount < c.m_ResumeFrame) continue; break;
+                    case Coroutine.Wait.Frame: if (Time.s_FrameCount < c.m_ResumeFrame) continue; break;
                     case Coroutine.Wait.Seconds: if (Time.s_FrameCount < c.m_ResumeFrame || Time.s_Time + Eps < c.m_ResumeTime) continue; break;
                     case Coroutine.Wait.Fixed: if (s_FixedSteps < c.m_ResumeFixed) continue; break;
                 }
@@ -478,7 +461,6 @@ namespace UnityEngine
                 Dispatch(m => m.Update);
                 RunCoroutines(Coroutine.Wait.Frame, Coroutine.Wait.Seconds);
                 Dispatch(m => m.LateUpdate);
-                RunCoroutines(Coroutine.Wait.EndOfFrame);
                 ProcessDestroys();
             }
             finally { s_InFrame = false; }

@@ -22,7 +22,6 @@ namespace UnityEngine
         public string name { get => GetName(); set => SetName(value); }
         internal virtual string GetName() => m_Name;
         internal virtual void SetName(string value) => m_Name = value ?? "";
-        public int GetInstanceID() => m_InstanceID;
         public override string ToString() => m_Destroyed ? "null" : name + " (" + GetType().FullName + ")";
 
         // A destroyed object compares equal to null, as in the engine.
@@ -53,7 +52,6 @@ namespace UnityEngine
         public static void Destroy(Object obj) => Destroy(obj, 0f);
         public static void Destroy(Object obj, float t) { if (obj) World.ScheduleDestroy(obj, t); }
         public static void DestroyImmediate(Object obj) { if (obj) World.DestroyNow(obj); }
-        public static void DontDestroyOnLoad(Object target) { }
 
         // ---- find
         public static T FindAnyObjectByType<T>() where T : Object => World.Find<T>(false).FirstOrDefault();
@@ -217,9 +215,6 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         public Coroutine StartCoroutine(IEnumerator routine) => World.StartCoroutine(this, routine);
-        public void StopCoroutine(IEnumerator routine) => World.StopCoroutines(this, routine, null);
-        public void StopCoroutine(Coroutine routine) { if (routine != null) World.StopCoroutines(this, null, routine); }
-        public void StopAllCoroutines() => World.StopCoroutines(this, null, null);
     }
 
     public class ScriptableObject : Object

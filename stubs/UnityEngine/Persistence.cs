@@ -8,7 +8,6 @@ using System.Text.Json;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17 }
 
     public static class Application
     {
@@ -25,9 +24,6 @@ namespace UnityEngine
             }
         }
         public static bool isPlaying => true;
-        public static bool isMobilePlatform => false;
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-        public static int targetFrameRate { get; set; } = -1;
     }
 
     public static class PlayerPrefs
@@ -77,7 +73,6 @@ namespace UnityEngine
         public static float GetFloat(string key, float defaultValue) => Data.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
         public static bool HasKey(string key) => Data.ContainsKey(key);
         public static void DeleteKey(string key) => Data.Remove(key);
-        public static void DeleteAll() => Data.Clear();
 
         /// Writes the prefs to playerprefs.json in persistentDataPath.
         public static void Save()

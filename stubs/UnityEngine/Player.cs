@@ -10,8 +10,6 @@ namespace UnityEngine
     public static class Player
     {
         public const float FrameTime = 1f / 60f;
-        public static bool InFrame => World.s_InFrame;
-        public static bool HasQuit { get; private set; }
 
         public static void EnterPlayMode() => World.Reset();
         public static void Step() => World.Step();
@@ -28,13 +26,13 @@ namespace UnityEngine
             }
         }
         static int Frames(float seconds) => Math.Max(0, (int)Math.Ceiling(seconds / FrameTime - 1e-3));
-        public static void Quit() { World.Quit(); HasQuit = true; }
+        public static void Quit() => World.Quit();
 
         // ---- pointer input, routed like the engine's input module
         sealed class Pointer { public PointerEventData data; public GameObject over; }
         static readonly Dictionary<int, Pointer> s_Pointers = new Dictionary<int, Pointer>();
         static Vector2 ScreenCenter => new Vector2(Screen.width * 0.5f, Screen.height * 0.5f);
-        internal static void ResetStatics() { s_Pointers.Clear(); HasQuit = false; }
+        internal static void ResetStatics() { s_Pointers.Clear(); }
 
         /// True when go is active in the hierarchy and no enabled CanvasGroup on it or above it stops raycasts.
         public static bool CanReceivePointer(GameObject go)
@@ -42,22 +40,17 @@ namespace UnityEngine
             if (go == null || !go.activeInHierarchy) return false;
             bool ignoreParents = false;
             for (Transform t = go.transform; t != null; t = t.parent)
-            {
-                bool stop = false;
                 foreach (Component c in t.gameObject.m_Components)
                 {
-                    if (c is Canvas canvas && canvas.overrideSorting) stop = true;
                     if (!(c is CanvasGroup g) || !g.enabled || ignoreParents) continue;
                     if (!g.blocksRaycasts) return false;
                     if (g.ignoreParentGroups) ignoreParents = true;
                 }
-                if (stop) break;
-            }
             return true;
         }
         static PointerEventData NewData(int pointerId, Vector2 position) => new PointerEventData(EventSystem.current)
         {
-            pointerId = pointerId, position = position, pressPosition = position,
+            pointerId = pointerId, position = position,
             button = pointerId == -2 ? PointerEventData.InputButton.Right : pointerId == -3 ? PointerEventData.InputButton.Middle : PointerEventData.InputButton.Left,
         };
 
@@ -67,14 +60,13 @@ namespace UnityEngine
             if (!CanReceivePointer(go)) return false;
             if (s_Pointers.ContainsKey(pointerId)) PointerUp(pointerId);
             PointerEventData d = NewData(pointerId, position);
-            d.pointerEnter = go; d.eligibleForClick = true; d.clickCount = 1;
+            d.pointerEnter = go; d.eligibleForClick = true;
             GameObject pressed = ExecuteEvents.ExecuteHierarchy(go, d, ExecuteEvents.pointerDownHandler);
             GameObject click = ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
             d.pointerPress = pressed != null ? pressed : click;
             d.rawPointerPress = go;
             d.pointerClick = click;
             d.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(go);
-            if (d.pointerDrag != null) ExecuteEvents.Execute(d.pointerDrag, d, ExecuteEvents.initializePotentialDrag);
             s_Pointers[pointerId] = new Pointer { data = d, over = go };
             return d.pointerPress != null || d.pointerDrag != null;
         }
