@@ -40,9 +40,8 @@ namespace QualeVo.RCCP.Tuner
             Unbind();
             session = target;
             if (session == null) return;
-            session.Cart.OnChanged += Refresh;
+            // Every cart change, commit and checkout ends in a re-projection of the car.
             session.OnProjectionChanged += Refresh;
-            session.OnCheckoutCompleted += HandleCheckoutCompleted;
             Refresh();
             // A fresh bind shows the levels at once instead of easing up from the last session.
             for (int i = 0; i < rows.Count; i++)
@@ -55,14 +54,10 @@ namespace QualeVo.RCCP.Tuner
         {
             if (session != null)
             {
-                session.Cart.OnChanged -= Refresh;
                 session.OnProjectionChanged -= Refresh;
-                session.OnCheckoutCompleted -= HandleCheckoutCompleted;
             }
             session = null;
         }
-
-        private void HandleCheckoutCompleted(RCCPT_PurchaseResult result) { Refresh(); }
 
         public static RCCPT_CartSlot SlotFor(RCCPT_UpgradeKind kind)
         {
