@@ -7,8 +7,8 @@
 using UnityEngine;
 
 /// <summary>
-/// A car's customizer. Put it on the car (or under it) with its managers on it or under it. On start
-/// — or at the first call, whichever comes first — it captures the car's stock state (paint colours,
+/// A car's customizer. Put it on the car (or under it) with its managers on it or under it. When it
+/// wakes — or at the first call, whichever comes first — it captures the car's stock state (paint colours,
 /// wheel models and radii, upgrade baselines, tuning values), reads the loadout saved under
 /// <see cref="saveFileName"/> (the car's name when empty) and applies it. Should saveFileName change
 /// later, the loadout is read again under the new key and applied.
@@ -35,7 +35,7 @@ public class RCCP_Customizer : MonoBehaviour
     public RCCP_VehicleUpgrade_NeonManager NeonManager { get { EnsureInitialized(); return GetComponentInChildren<RCCP_VehicleUpgrade_NeonManager>(true); } }
     public RCCP_VehicleUpgrade_CustomizationManager CustomizationManager { get { EnsureInitialized(); return GetComponentInChildren<RCCP_VehicleUpgrade_CustomizationManager>(true); } }
 
-    private void Start()
+    private void Awake()
     {
         EnsureInitialized();
     }

@@ -144,6 +144,8 @@ namespace RCCPTuner.Tests
             Assert.Equal(0.15f, Body(w.Scene.Car).GetFloat("_Smoothness"));
             Assert.Equal(json, File.Exists(Path.Combine(w.DataPath, RCCPT_JsonFileBackend.DefaultFileName)));
             Assert.Equal(!json, PlayerPrefs.HasKey(RCCPT_PlayerPrefsBackend.DefaultKey));
+            w.Do("click Card_paint_0D1A59");   // staging re-projects the loadout; the bought radius stays
+            Assert.Equal(0.34f, w.Scene.Car.AllWheelColliders[0].WheelCollider.radius);
             Assert.Empty(w.Errors);
         }
 
