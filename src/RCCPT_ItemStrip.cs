@@ -10,8 +10,8 @@ namespace QualeVo.RCCP.Garage
     /// The item cards of the current category: pooled clones of a disabled RCCPT_ItemCard template,
     /// each bound to a cart candidate built from the catalog and to its resolved visual state.
     /// Paint offers the COLORS / CUSTOM / FINISH modes, decals a location row; Tuning shows no cards.
-    /// Cards are re-resolved whenever the cart, wallet, ownership or a checkout changes, and the
-    /// strip fades out and in on a category switch.
+    /// Cards are re-resolved whenever the cart, wallet, ownership, the session's projection onto the
+    /// car or a checkout changes, and the strip fades out and in on a category switch.
     /// </summary>
     [AddComponentMenu("ValvoLor Games/RCCP Tuner/RCCPT Item Strip")]
     public class RCCPT_ItemStrip : RCCPT_UIComponent
@@ -63,6 +63,7 @@ namespace QualeVo.RCCP.Garage
             session.OnCategoryChanged += HandleCategoryChanged;
             session.Cart.OnChanged += Refresh;
             session.OnEquippedOwned += Refresh;
+            session.OnProjectionChanged += Refresh;
             session.OnCheckoutCompleted += HandleCheckoutCompleted;
             session.OnHoverPreview += HandleHoverPreview;
             session.OnHoverCleared += HandleHoverCleared;
@@ -86,6 +87,7 @@ namespace QualeVo.RCCP.Garage
                 session.OnCategoryChanged -= HandleCategoryChanged;
                 session.Cart.OnChanged -= Refresh;
                 session.OnEquippedOwned -= Refresh;
+                session.OnProjectionChanged -= Refresh;
                 session.OnCheckoutCompleted -= HandleCheckoutCompleted;
                 session.OnHoverPreview -= HandleHoverPreview;
                 session.OnHoverCleared -= HandleHoverCleared;

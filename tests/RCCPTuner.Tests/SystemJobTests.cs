@@ -187,6 +187,7 @@ namespace RCCPTuner.Tests
             w.Do("wait 0.3");
             Buy(w, "click Card_spoiler_1");
             w.Do("resetcar");
+            Assert.Equal("OWNED", w.Find("Card_spoiler_1").GetComponent<RCCPT_ItemCard>().priceText.text);
             RCCP_CustomizationLoadout loadout = w.Scene.Car.Customizer.GetLoadout();
             Assert.Equal(0f, loadout.paint.a);
             Assert.Equal(-1, loadout.spoiler);
@@ -256,7 +257,6 @@ namespace RCCPTuner.Tests
             Assert.Equal(1f, body.GetFloat("_Metallic"));
             Assert.Equal(0.98f, body.GetFloat("_Smoothness"));
             Assert.Equal(1.5f, body.GetFloat("_ClearcoatStrength"));
-            Assert.Empty(w.Errors);
             Assert.Empty(w.Errors);
             Assert.Equal(1f, scene.BodyMaterial.GetFloat("_ClearcoatStrength"));
         }
