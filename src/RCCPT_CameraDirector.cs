@@ -177,7 +177,8 @@ namespace QualeVo.RCCP.Tuner
             // Mathf.Clamp(value, min, max): starts at zoom 1 unless the shot's range excludes it,
             // e.g. a range of (1.2, 2) starts at 1.2.
             zoom = Mathf.Clamp(1f, currentShot.zoomRange.x, currentShot.zoomRange.y);
-            lastInputTime = 0f;
+            // The idle time counts from the open, not from the start of the game.
+            lastInputTime = Time.unscaledTime;
             // Blends from wherever the camera sits now (copied gameplay pose or scene pose) into
             // the Overview shot.
             SeedBlendFromCurrentPose();
@@ -270,11 +271,11 @@ namespace QualeVo.RCCP.Tuner
         public void FeedOrbit(Vector2 pointerDelta)
         {
             if (currentShot == null) return;
-            // Yaw is clamped here, while pitch stays unclamped and is clamped only in
-            // ComputeShotPose, so a long vertical drag keeps accumulating past the limit and must
-            // be dragged back before the camera moves again.
+            // Yaw and pitch are clamped here, pitch so that shot pitch + offset stays in the range
+            // ComputeShotPose clamps to; a long vertical drag then moves back at once.
             orbitYawOffset = Mathf.Clamp(orbitYawOffset + pointerDelta.x * orbitSensitivity, currentShot.orbitYawRange.x, currentShot.orbitYawRange.y);
-            orbitPitchOffset = orbitPitchOffset - pointerDelta.y * orbitSensitivity;
+            orbitPitchOffset = Mathf.Clamp(orbitPitchOffset - pointerDelta.y * orbitSensitivity,
+                currentShot.orbitPitchRange.x - currentShot.pitchDeg, currentShot.orbitPitchRange.y - currentShot.pitchDeg);
             lastInputTime = Time.unscaledTime;
         }
 
@@ -294,10 +295,11 @@ namespace QualeVo.RCCP.Tuner
             // 0.
             float dt = Time.unscaledDeltaTime;
 
-            // Idle auto-orbit after stillness:
+            // Idle auto-orbit after stillness, wrapped to -180..180 so the next drag's clamp
+            // does not jump:
             if (currentShot.idleAutoOrbit && Time.unscaledTime - lastInputTime > idleSecondsBeforeAutoOrbit)
             {
-                orbitYawOffset += currentShot.autoOrbitSpeed * dt;
+                orbitYawOffset = Mathf.DeltaAngle(0f, orbitYawOffset + currentShot.autoOrbitSpeed * dt);
             }
 
             Vector3 pos;

@@ -268,8 +268,8 @@ namespace QualeVo.RCCP.Tuner
             {
                 bool has = entries.Count > 0;
                 // econOn is false when Controller is null, so the Controller access after it is
-                // not reached; with a null Wallet the short-circuit does not protect this call.
-                checkoutButton.interactable = has && econOn
+                // not reached; a null Wallet leaves the checkout disabled.
+                checkoutButton.interactable = has && econOn && Controller.Wallet != null
                                               && Controller.Wallet.CanAfford(session.CartTotalEffective);
                 if (checkoutLabel != null) checkoutLabel.text = RCCPT_Strings.Checkout;
             }

@@ -755,9 +755,8 @@ namespace QualeVo.RCCP.Tuner
             if (customizer == null || customizer.PaintManager == null)
                 return;
             customizer.PaintManager.Paint(color);
-            // Unlike the preview path, this paints a mounted spoiler whether or not paintSpoilers
-            // is set.
-            if (customizer.SpoilerManager != null && customizer.SpoilerManager.spoilerIndex != -1)
+            // Like the preview path, a mounted spoiler is painted only when paintSpoilers is set.
+            if (customizer.SpoilerManager != null && customizer.SpoilerManager.paintSpoilers && customizer.SpoilerManager.spoilerIndex != -1)
                 customizer.SpoilerManager.Paint(color);
             customizer.Save();
         }

@@ -70,7 +70,7 @@ namespace QualeVo.RCCP.Tuner
             session.OnItemStaged += HandleItemStaged;
             // Subscribes through the controller's wallet; Unbind reaches the same wallet through
             // Controller, so this relies on Controller not changing between the two calls.
-            if (Controller != null) Controller.Wallet.OnBalanceChanged += Refresh;
+            if (Controller != null && Controller.Wallet != null) Controller.Wallet.OnBalanceChanged += Refresh;
             if (cartButton != null)
             {
                 // RemoveAllListeners keeps each button at one handler however often Bind runs.
@@ -109,8 +109,8 @@ namespace QualeVo.RCCP.Tuner
                 session.OnItemStaged -= HandleItemStaged;
             }
 
-            // The wallet is null-checked here but not in Bind, so teardown still works when no
-            // wallet exists.
+            // The wallet is null-checked here as in Bind, so teardown still works when no wallet
+            // exists.
             if (Controller != null && Controller.Wallet != null)
                 Controller.Wallet.OnBalanceChanged -= Refresh;
 
@@ -148,7 +148,7 @@ namespace QualeVo.RCCP.Tuner
                 debugCashButton.gameObject.SetActive(economyOn && settings != null && settings.debugAddCashButton);
             }
 
-            if (balanceText != null)
+            if (balanceText != null && Controller.Wallet != null)
             {
                 int target = Controller.Wallet.Balance;
                 RCCPT_Theme theme = Theme;

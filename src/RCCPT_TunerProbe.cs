@@ -37,6 +37,9 @@ namespace QualeVo.RCCP.Tuner
 
         public void RunAll()
         {
+            // Each run reports only its own checks.
+            report.results.Clear();
+            report.passed = report.failed = 0;
             StartCoroutine(RunAllRoutine());
         }
 

@@ -17,6 +17,8 @@ namespace QualeVo.RCCP.Tuner
         /// <summary>Characteristic size in metres for distance scaling.</summary>
         public float BoundsExtent { get { return maxExtent; } }
         public float FloorY { get { return worldBounds.min.y; } }
+        /// <summary>Bounds size along the car's forward axis, so a car facing world X still measures its length.</summary>
+        private float Length { get { return Vector3.Scale(worldBounds.size, vehicle.transform.forward).magnitude; } }
 
         public void Bind(RCCP_CarController target)
         {
@@ -75,9 +77,9 @@ namespace QualeVo.RCCP.Tuner
                 case RCCPT_ShotKind.Front:
                     // The 0.38 factor sits the focus just inside the bumper: for example, a 4.5 m
                     // long car puts it about 1.7 m ahead of the bounds centre.
-                    return center + forwardFlat * (worldBounds.size.z * 0.38f);
+                    return center + forwardFlat * (Length * 0.38f);
                 case RCCPT_ShotKind.Rear:
-                    return center - forwardFlat * (worldBounds.size.z * 0.38f);
+                    return center - forwardFlat * (Length * 0.38f);
                 case RCCPT_ShotKind.FrontWheel:
                     return WheelFocus(true);
                 case RCCPT_ShotKind.RearWheel:
@@ -87,7 +89,7 @@ namespace QualeVo.RCCP.Tuner
                 case RCCPT_ShotKind.Underglow:
                     return new Vector3(center.x, FloorY + 0.15f, center.z);
                 case RCCPT_ShotKind.Hood:
-                    return center + forwardFlat * (worldBounds.size.z * 0.25f) + Vector3.up * (worldBounds.size.y * 0.2f);
+                    return center + forwardFlat * (Length * 0.25f) + Vector3.up * (worldBounds.size.y * 0.2f);
                 case RCCPT_ShotKind.Overview:
                 default:
                     return center;
@@ -106,7 +108,7 @@ namespace QualeVo.RCCP.Tuner
             }
             Vector3 center = worldBounds.center;
             float sign = front ? 1f : -1f;
-            float zOffset = worldBounds.size.z * 0.32f * sign;
+            float zOffset = Length * 0.32f * sign;
             // Without wheel models, the focus is taken about a third of the length toward that
             // axle and 0.3 of the height below the centre.
             return center + vehicle.transform.forward * zOffset + Vector3.down * (worldBounds.size.y * 0.3f);

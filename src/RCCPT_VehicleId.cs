@@ -57,15 +57,18 @@ namespace QualeVo.RCCP.Tuner
         {
             if (string.IsNullOrEmpty(guid)) { guid = System.Guid.NewGuid().ToString("N"); return; }
             // Inactive objects are included. The component whose Awake runs later regenerates; the
-            // earlier one keeps the GUID. An empty guid never matches a filled one.
+            // earlier one keeps the GUID. An empty guid never matches a filled one. The new id is
+            // derived from the shared one, so the duplicate gets the same save key on every launch;
+            // the scan restarts until it matches no other.
             RCCPT_VehicleId[] all = FindObjectsByType<RCCPT_VehicleId>(FindObjectsInactive.Include, FindObjectsSortMode.None);
             for (int i = 0; i < all.Length; i++)
             {
                 if (all[i] != null && all[i] != this && all[i].guid == guid)
                 {
-                    guid = System.Guid.NewGuid().ToString("N");
+                    using (var md5 = System.Security.Cryptography.MD5.Create())
+                        guid = new System.Guid(md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes(guid))).ToString("N");
                     Debug.LogWarning($"[RCCP Tuner] Duplicate vehicle id detected on '{name}' — regenerated. The duplicate keeps its own save identity.", this);
-                    return;
+                    i = -1;
                 }
             }
         }

@@ -125,6 +125,14 @@ namespace RCCPTuner.Tests
             Assert.Null(Find("Category_Siren"));
             Assert.Null(Find("Category_Neon"));
             Assert.NotNull(Find("Category_Decal"));
+
+            Transform car = w.Scene.Car.transform;                                // the Rear shot frames the same spot
+            Category(w, "Speed"); w.Do("wait 1.5");                               // on a car turned to face world X
+            Vector3 rearShot = car.InverseTransformPoint(RCCPT_CameraDirector.ActiveDirector.GarageCamera.transform.position);
+            w.Do("close"); car.rotation = Quaternion.Euler(0f, 90f, 0f); w.Do("wait 1"); w.Do("open");
+            Category(w, "Speed"); w.Do("wait 1.5");
+            Vector3 turned = car.InverseTransformPoint(RCCPT_CameraDirector.ActiveDirector.GarageCamera.transform.position);
+            Assert.True(Vector3.Distance(rearShot, turned) < 0.05f, rearShot + " vs " + turned);
         }
 
         [Fact]

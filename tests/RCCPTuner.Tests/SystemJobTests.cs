@@ -236,6 +236,7 @@ namespace RCCPTuner.Tests
             w.Do("click Card_paint_D90D0D");
             w.Restart();
             Assert.Equal(new Color(0.85f, 0.05f, 0.05f), w.Scene.Car.Customizer.GetLoadout().paint);
+            Assert.Equal(copyId, Object.Instantiate(w.Scene.Car).GetComponent<RCCPT_VehicleId>().Guid);   // same key on a later launch
         }
 
         [Theory]
