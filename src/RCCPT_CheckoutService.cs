@@ -64,7 +64,7 @@ namespace QualeVo.RCCP.Tuner
         /// <summary>Effective owned level for an upgrade kind (5 while the economy is off).</summary>
         public int GetEffectiveOwnedLevel(string vehicleGuid, RCCPT_UpgradeKind kind)
         {
-            if (!EconomyEnabled) return 5;
+            if (!EconomyEnabled) return RCCPT_CustomizerAdapter.MaxUpgradeLevel;
             return ownership.GetVehicleUpgradeLevel(vehicleGuid, kind);
         }
 
@@ -94,7 +94,7 @@ namespace QualeVo.RCCP.Tuner
                     int owned = ownership.GetVehicleUpgradeLevel(vehicleGuid, entry.upgradeKind);
                     // Example: owned level 2 accepts from 2 to 3..5; from 1, to 2 or to 6 are
                     // rejected.
-                    if (entry.fromLevel != owned || entry.targetLevel <= owned || entry.targetLevel > 5)
+                    if (entry.fromLevel != owned || entry.targetLevel <= owned || entry.targetLevel > RCCPT_CustomizerAdapter.MaxUpgradeLevel)
                         return RCCPT_PurchaseResult.Invalid;
                 }
                 else

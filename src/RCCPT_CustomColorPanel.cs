@@ -163,7 +163,7 @@ namespace QualeVo.RCCP.Tuner
             RCCPT_CartEntry staged = session.Cart.Get(RCCPT_CartSlot.Paint);
             // Only a staged entry with id "custom" seeds the sliders; a staged stock swatch falls
             // back to the car's paint.
-            if (staged != null && staged.entryId == "custom")
+            if (staged != null && staged.entryId == RCCPT_PaintCatalog.CustomColorEntryId)
                 return staged.colorPayload;
 
             if (Controller != null && Controller.Adapter != null && Controller.Adapter.HasPaint())
@@ -184,7 +184,7 @@ namespace QualeVo.RCCP.Tuner
             {
                 slot = RCCPT_CartSlot.Paint,
                 category = RCCPT_Category.Paint,
-                entryId = "custom",
+                entryId = RCCPT_PaintCatalog.CustomColorEntryId,
                 displayName = RCCPT_Strings.CustomColorName,
                 price = paint != null ? paint.customColorPrice : 0,
                 ownershipKey = paint != null ? paint.CustomColorOwnershipKey : "paint:custom",

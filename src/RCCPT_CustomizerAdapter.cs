@@ -251,7 +251,7 @@ namespace QualeVo.RCCP.Tuner
             level = Mathf.Clamp(level, 0, MaxUpgradeLevel);
             // For example, a stock torque of 400 with an efficiency of 1.2 reads 400 at level 0,
             // 448 at level 1 and 480 at level 5.
-            float lerp = level / 5f;
+            float lerp = level / (float)MaxUpgradeLevel;
 
             switch (kind)
             {
@@ -1202,7 +1202,7 @@ namespace QualeVo.RCCP.Tuner
                     else if (manager.Engine != null)
                     {
                         // Level 5 is written on the component directly and applied with UpdateStats.
-                        manager.Engine.EngineLevel = 5;
+                        manager.Engine.EngineLevel = MaxUpgradeLevel;
                         manager.Engine.UpdateStats();
                     }
                     break;
@@ -1211,7 +1211,7 @@ namespace QualeVo.RCCP.Tuner
                         manager.UpgradeBrakeWithoutSave(level);
                     else if (manager.Brake != null)
                     {
-                        manager.Brake.BrakeLevel = 5;
+                        manager.Brake.BrakeLevel = MaxUpgradeLevel;
                         manager.Brake.UpdateStats();
                     }
                     break;
@@ -1220,7 +1220,7 @@ namespace QualeVo.RCCP.Tuner
                         manager.UpgradeHandlingWithoutSave(level);
                     else if (manager.Handling != null)
                     {
-                        manager.Handling.HandlingLevel = 5;
+                        manager.Handling.HandlingLevel = MaxUpgradeLevel;
                         manager.Handling.UpdateStats();
                     }
                     break;
@@ -1229,7 +1229,7 @@ namespace QualeVo.RCCP.Tuner
                         manager.UpgradeSpeedWithoutSave(level);
                     else if (manager.Speed != null)
                     {
-                        manager.Speed.SpeedLevel = 5;
+                        manager.Speed.SpeedLevel = MaxUpgradeLevel;
                         manager.Speed.UpdateStats();
                     }
                     break;

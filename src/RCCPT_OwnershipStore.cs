@@ -69,7 +69,7 @@ namespace QualeVo.RCCP.Tuner
             if (string.IsNullOrEmpty(vehicleGuid)) return;
             RCCPT_VehicleUpgradeRecord record = FindRecord(vehicleGuid, true);
             // Levels outside 0–5 are clamped, e.g. 7 stores 5 and -1 stores 0.
-            level = Mathf.Clamp(level, 0, 5);
+            level = Mathf.Clamp(level, 0, RCCPT_CustomizerAdapter.MaxUpgradeLevel);
             switch (kind)
             {
                 case RCCPT_UpgradeKind.Engine:   record.engineLevel = level; break;

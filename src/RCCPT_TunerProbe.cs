@@ -212,7 +212,7 @@ namespace QualeVo.RCCP.Tuner
                 bool charged = controller.Wallet.Balance == 50000 - controller.Economy.GetEffectivePrice(wheelEntry.price);
                 // A fresh save system over the same PlayerPrefs key reads back what was actually
                 // written, rather than the controller's in-memory copy.
-                RCCPT_SaveSystem reloaded = new RCCPT_SaveSystem(new RCCPT_PlayerPrefsBackend("RCCPT_Save_v1"));
+                RCCPT_SaveSystem reloaded = new RCCPT_SaveSystem(new RCCPT_PlayerPrefsBackend(RCCPT_PlayerPrefsBackend.DefaultKey));
                 bool persisted = reloaded.Data.globalOwned.Contains(wheelEntry.ownershipKey);
                 Assert("checkout-success-owns-and-persists",
                        result == RCCPT_PurchaseResult.Success && owned && applied && charged && persisted,
@@ -392,7 +392,7 @@ namespace QualeVo.RCCP.Tuner
             // The loop stops at the first mismatch through the loop condition, so statNote always
             // describes the first level that failed. Each level is committed and then read back
             // one frame later, after the vehicle has applied it.
-            for (int level = 0; level <= 5 && statMathOk; level++)
+            for (int level = 0; level <= RCCPT_CustomizerAdapter.MaxUpgradeLevel && statMathOk; level++)
             {
                 float predicted = statAdapter.GetStatAtLevel(RCCPT_UpgradeKind.Engine, level);
                 // A predicted torque of zero or less means no engine upgrade data is available,
@@ -538,7 +538,7 @@ namespace QualeVo.RCCP.Tuner
                 Color customColor = new Color(0.2f, 0.9f, 0.45f, 1f);
                 controller.Session.Click(MakeCustomColorEntry(paintCatalog, customColor));
                 bool customStaged = controller.Session.Cart.Get(RCCPT_CartSlot.Paint) != null
-                              && controller.Session.Cart.Get(RCCPT_CartSlot.Paint).entryId == "custom";
+                              && controller.Session.Cart.Get(RCCPT_CartSlot.Paint).entryId == RCCPT_PaintCatalog.CustomColorEntryId;
                 RCCPT_PurchaseResult customResult = controller.Session.Checkout();
                 yield return new WaitForSeconds(0.2f);
                 Color customApplied = controller.Adapter.GetCurrentPaint();
@@ -592,7 +592,7 @@ namespace QualeVo.RCCP.Tuner
                 RCCPT_VehicleFinishRecord record = controller.Session.GetCommittedPaintFinish();
                 bool recordWritten = record != null && record.active && record.finishId == finish.id;
                 bool persisted = false;
-                RCCPT_SaveSystem reload = new RCCPT_SaveSystem(new RCCPT_PlayerPrefsBackend("RCCPT_Save_v1"));
+                RCCPT_SaveSystem reload = new RCCPT_SaveSystem(new RCCPT_PlayerPrefsBackend(RCCPT_PlayerPrefsBackend.DefaultKey));
                 foreach (RCCPT_VehicleFinishRecord r in reload.Data.vehicleFinishes)
                 {
                     if (r.vehicleId == controller.Session.VehicleGuid && r.active) { persisted = true; }
@@ -607,7 +607,7 @@ namespace QualeVo.RCCP.Tuner
                 {
                     slot = RCCPT_CartSlot.PaintFinish,
                     category = RCCPT_Category.Paint,
-                    entryId = "finish_stock",
+                    entryId = RCCPT_PaintCatalog.StockFinishEntryId,
                     displayName = RCCPT_Strings.FinishStock,
                     price = 0,
                     finishStockPayload = true
@@ -725,7 +725,7 @@ namespace QualeVo.RCCP.Tuner
             {
                 slot = RCCPT_CartSlot.Paint,
                 category = RCCPT_Category.Paint,
-                entryId = "custom",
+                entryId = RCCPT_PaintCatalog.CustomColorEntryId,
                 displayName = RCCPT_Strings.CustomColorName,
                 price = catalog.customColorPrice,
                 ownershipKey = catalog.CustomColorOwnershipKey,

@@ -74,7 +74,7 @@ namespace QualeVo.RCCP.Tuner
         /// <summary>
         /// A global key, not a per-vehicle one: unlocking tuning once covers every vehicle.
         /// </summary>
-        public bool TuningUnlocked => checkout.IsEffectivelyOwnedGlobal("tuning:unlock");
+        public bool TuningUnlocked => checkout.IsEffectivelyOwnedGlobal(RCCPT_OwnershipStore.TuningUnlockKey);
         /// <summary>
         /// Lets the sliders be edited while the unlock is only staged, before it is paid for.
         /// </summary>

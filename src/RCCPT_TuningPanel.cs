@@ -144,7 +144,7 @@ namespace QualeVo.RCCP.Tuner
                 entryId = "unlock",
                 displayName = "Tuning Unlock",
                 price = Economy.tuningUnlockPrice,
-                ownershipKey = "tuning:unlock"
+                ownershipKey = RCCPT_OwnershipStore.TuningUnlockKey
             });
         }
 
@@ -189,7 +189,7 @@ namespace QualeVo.RCCP.Tuner
                                  || def.kind == RCCPT_TuningFloatKind.RearSuspensionDistance;
                     // Only the slider floor is raised; for example a catalog min of 0 becomes
                     // 0.05, while other kinds keep def.min unchanged.
-                    slider.minValue = distance ? Mathf.Max(0.05f, def.min) : def.min;
+                    slider.minValue = distance ? Mathf.Max(RCCPT_CustomizerAdapter.MinSuspensionDistance, def.min) : def.min;
                     slider.maxValue = def.max;
 
                     // Copied into a local so each listener keeps its own row's kind.

@@ -77,13 +77,13 @@ namespace QualeVo.RCCP.Tuner
         /// </summary>
         [Header("Level descriptions (element i = level i+1, optional)")]
         [TextArea(2, 4)]
-        public string[] engineDescriptions = new string[5];
+        public string[] engineDescriptions = new string[RCCPT_CustomizerAdapter.MaxUpgradeLevel];
         [TextArea(2, 4)]
-        public string[] brakeDescriptions = new string[5];
+        public string[] brakeDescriptions = new string[RCCPT_CustomizerAdapter.MaxUpgradeLevel];
         [TextArea(2, 4)]
-        public string[] handlingDescriptions = new string[5];
+        public string[] handlingDescriptions = new string[RCCPT_CustomizerAdapter.MaxUpgradeLevel];
         [TextArea(2, 4)]
-        public string[] speedDescriptions = new string[5];
+        public string[] speedDescriptions = new string[RCCPT_CustomizerAdapter.MaxUpgradeLevel];
 
         /// <summary>
         /// The level-description ladder for a kind; any other kind falls back to the engine
@@ -147,14 +147,14 @@ namespace QualeVo.RCCP.Tuner
         private static string[] Normalize(string[] source)
         {
             // A ladder that is already 5 long is returned as is, not copied.
-            if (source != null && source.Length == 5)
+            if (source != null && source.Length == RCCPT_CustomizerAdapter.MaxUpgradeLevel)
                 return source;
 
-            var normalized = new string[5];
+            var normalized = new string[RCCPT_CustomizerAdapter.MaxUpgradeLevel];
 
             // Copies at most 5 entries: a 7-long array loses its last two, and a 3-long one keeps
             // three and pads two nulls.
-            for (var i = 0; source != null && i < source.Length && i < 5; i++)
+            for (var i = 0; source != null && i < source.Length && i < RCCPT_CustomizerAdapter.MaxUpgradeLevel; i++)
                 normalized[i] = source[i];
 
             return normalized;
