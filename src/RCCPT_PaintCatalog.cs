@@ -51,7 +51,7 @@ namespace QualeVo.RCCP.Tuner
         /// finishes[1]. Adding a swatch shifts the flattened index of every finish.
         /// </summary>
         public override RCCPT_CatalogEntryBase GetEntryAt(int index) =>
-            index < entries.Count ? (RCCPT_CatalogEntryBase)entries[index] : finishes[index - entries.Count];
+            index < entries.Count ? entries[index] : finishes[index - entries.Count];
 
         /// <summary>
         /// The ownership key under which the account-wide custom color unlock is stored:

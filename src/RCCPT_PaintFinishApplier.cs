@@ -53,7 +53,7 @@ namespace QualeVo.RCCP.Tuner
             if (main != null && main.Ownership != null) return main.Ownership.GetVehiclePaintFinish(guid);
             RCCPT_Settings settings = RCCPT_Settings.Instance;
             IRCCPT_SaveBackend backend = settings != null && settings.useJsonFileBackend
-                ? (IRCCPT_SaveBackend)new RCCPT_JsonFileBackend(RCCPT_JsonFileBackend.DefaultFileName)
+                ? new RCCPT_JsonFileBackend(RCCPT_JsonFileBackend.DefaultFileName)
                 : new RCCPT_PlayerPrefsBackend(RCCPT_PlayerPrefsBackend.DefaultKey);
             RCCPT_SaveData data = new RCCPT_SaveSystem(backend).Data;
             for (int i = 0; i < data.vehicleFinishes.Count; i++)

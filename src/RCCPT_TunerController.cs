@@ -139,7 +139,7 @@ namespace QualeVo.RCCP.Tuner
             // The backend is fixed at Awake; changing the settings flag later has no effect until
             // the scene loads again.
             IRCCPT_SaveBackend backend = settings != null && settings.useJsonFileBackend
-                ? (IRCCPT_SaveBackend)new RCCPT_JsonFileBackend(RCCPT_JsonFileBackend.DefaultFileName)
+                ? new RCCPT_JsonFileBackend(RCCPT_JsonFileBackend.DefaultFileName)
                 : new RCCPT_PlayerPrefsBackend(RCCPT_PlayerPrefsBackend.DefaultKey);
 
             saveSystem = new RCCPT_SaveSystem(backend);

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using QualeVo.RCCP.Tuner;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
