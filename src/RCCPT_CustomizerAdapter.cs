@@ -682,7 +682,7 @@ namespace QualeVo.RCCP.Tuner
             // changing what is shown. White is used when the colour property is missing.
             Color color = shared.HasProperty(painter.id) ? shared.GetColor(painter.id) : Color.white;
 
-            bool sharedEntryCopy = false;
+            bool instanceFound = false;
             foreach (MeshRenderer renderer in boundVehicle.GetComponentsInChildren<MeshRenderer>(true))
             {
                 Material[] materials = renderer.sharedMaterials;
@@ -694,17 +694,17 @@ namespace QualeVo.RCCP.Tuner
                     // are never treated as paint copies.
                     if (material == null || material == shared || material.shader != shared.shader || material.name != instanceName)
                         continue;
-                    sharedEntryCopy = true;
+                    instanceFound = true;
                     color = material.HasProperty(painter.id) ? material.GetColor(painter.id) : color;
                     break;
                 }
-                if (sharedEntryCopy)
+                if (instanceFound)
                     break;
             }
 
             // UpdatePaint runs only when no copy exists, so repeated finish previews do not
             // re-paint every time.
-            if (!sharedEntryCopy)
+            if (!instanceFound)
                 painter.UpdatePaint(color);
         }
 

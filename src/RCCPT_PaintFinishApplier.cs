@@ -49,8 +49,8 @@ namespace QualeVo.RCCP.Tuner
         {
             // The live controller's ownership data is preferred; the save backend is read directly
             // only when no tuner controller exists, as on a race scene.
-            RCCPT_TunerController main = RCCPT_TunerController.Instance;
-            if (main != null && main.Ownership != null) return main.Ownership.GetVehiclePaintFinish(guid);
+            RCCPT_TunerController controller = RCCPT_TunerController.Instance;
+            if (controller != null && controller.Ownership != null) return controller.Ownership.GetVehiclePaintFinish(guid);
             RCCPT_Settings settings = RCCPT_Settings.Instance;
             IRCCPT_SaveBackend backend = settings != null && settings.useJsonFileBackend
                 ? new RCCPT_JsonFileBackend(RCCPT_JsonFileBackend.DefaultFileName)

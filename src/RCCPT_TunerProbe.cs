@@ -583,7 +583,7 @@ namespace QualeVo.RCCP.Tuner
                     smoothnessPayload = finish.smoothness,
                     clearcoatPayload = finish.clearcoat
                 });
-                RCCPT_PurchaseResult customResult = controller.Session.Checkout();
+                RCCPT_PurchaseResult finishResult = controller.Session.Checkout();
                 yield return new WaitForSeconds(0.2f);
 
                 bool materialApplied = controller.Adapter.TryGetAppliedFinish(out float appliedM, out float appliedS)
@@ -598,9 +598,9 @@ namespace QualeVo.RCCP.Tuner
                     if (r.vehicleId == controller.Session.VehicleGuid && r.active) { persisted = true; }
                 }
                 Assert("finish-commit-applies-and-persists",
-                       (customResult == RCCPT_PurchaseResult.Success || customResult == RCCPT_PurchaseResult.Free)
+                       (finishResult == RCCPT_PurchaseResult.Success || finishResult == RCCPT_PurchaseResult.Free)
                        && materialApplied && recordWritten && persisted,
-                       "result=" + customResult + " material=" + materialApplied + " record=" + recordWritten + " persisted=" + persisted);
+                       "result=" + finishResult + " material=" + materialApplied + " record=" + recordWritten + " persisted=" + persisted);
 
                 // Stock control restores the authored finish and clears the record.
                 controller.Session.Click(new RCCPT_CartEntry
@@ -762,11 +762,11 @@ namespace QualeVo.RCCP.Tuner
         {
             if (vehicle.AllWheelColliders != null)
             {
-                foreach (RCCP_WheelCollider child in vehicle.AllWheelColliders)
+                foreach (RCCP_WheelCollider wheelCollider in vehicle.AllWheelColliders)
                 {
-                    if (child != null && child.WheelCollider != null)
+                    if (wheelCollider != null && wheelCollider.WheelCollider != null)
                     {
-                        return child.WheelCollider.radius;
+                        return wheelCollider.WheelCollider.radius;
                     }
                 }
             }

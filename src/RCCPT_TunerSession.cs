@@ -128,11 +128,11 @@ namespace QualeVo.RCCP.Tuner
             }
             // Inactive children are searched too. It is recorded only if it was enabled, so
             // anything the scene had already disabled stays disabled after Close.
-            RCCP_DamageMechanics chainedMechanics = vehicle.GetComponentInChildren<RCCP_DamageMechanics>(true);
-            if (chainedMechanics != null && chainedMechanics.enabled)
+            RCCP_DamageMechanics damageMechanics = vehicle.GetComponentInChildren<RCCP_DamageMechanics>(true);
+            if (damageMechanics != null && damageMechanics.enabled)
             {
-                chainedMechanics.enabled = false;
-                snapDisabledDamageBehaviours.Add(chainedMechanics);
+                damageMechanics.enabled = false;
+                snapDisabledDamageBehaviours.Add(damageMechanics);
             }
 
             adapter.BeginPreviewSession();

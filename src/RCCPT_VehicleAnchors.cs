@@ -70,16 +70,16 @@ namespace QualeVo.RCCP.Tuner
 
             Vector3 center = worldBounds.center;
             // The car's full forward vector is used, including any pitch it has.
-            Vector3 forwardFlat = vehicle.transform.forward;
+            Vector3 forward = vehicle.transform.forward;
 
             switch (kind)
             {
                 case RCCPT_ShotKind.Front:
                     // The 0.38 factor sits the focus just inside the bumper: for example, a 4.5 m
                     // long car puts it about 1.7 m ahead of the bounds centre.
-                    return center + forwardFlat * (Length * 0.38f);
+                    return center + forward * (Length * 0.38f);
                 case RCCPT_ShotKind.Rear:
-                    return center - forwardFlat * (Length * 0.38f);
+                    return center - forward * (Length * 0.38f);
                 case RCCPT_ShotKind.FrontWheel:
                     return WheelFocus(true);
                 case RCCPT_ShotKind.RearWheel:
@@ -89,7 +89,7 @@ namespace QualeVo.RCCP.Tuner
                 case RCCPT_ShotKind.Underglow:
                     return new Vector3(center.x, FloorY + 0.15f, center.z);
                 case RCCPT_ShotKind.Hood:
-                    return center + forwardFlat * (Length * 0.25f) + Vector3.up * (worldBounds.size.y * 0.2f);
+                    return center + forward * (Length * 0.25f) + Vector3.up * (worldBounds.size.y * 0.2f);
                 case RCCPT_ShotKind.Overview:
                 default:
                     return center;
@@ -116,10 +116,10 @@ namespace QualeVo.RCCP.Tuner
 
         private Vector3 SpoilerFocus()
         {
-            RCCP_Customizer cust = vehicle.Customizer;
-            if (cust != null && cust.SpoilerManager != null)
+            RCCP_Customizer customizer = vehicle.Customizer;
+            if (customizer != null && customizer.SpoilerManager != null)
             {
-                RCCP_VehicleUpgrade_SpoilerManager spoiler = cust.SpoilerManager;
+                RCCP_VehicleUpgrade_SpoilerManager spoiler = customizer.SpoilerManager;
                 // Only a valid, non-null selected spoiler is framed; otherwise the focus goes
                 // above the rear anchor.
                 if (spoiler.spoilers != null && spoiler.spoilerIndex >= 0 && spoiler.spoilerIndex < spoiler.spoilers.Length && spoiler.spoilers[spoiler.spoilerIndex] != null)

@@ -82,19 +82,19 @@ namespace QualeVo.RCCP.Tuner
             RCCP_Customizer customizer = car.GetComponentInChildren<RCCP_Customizer>(true);
             if (customizer == null) return;
 
-            string g = Guid;
+            string saveKey = Guid;
             if (migrateLegacySaveKey)
             {
                 // One-time adoption of the transform-name-keyed saves any pre-GUID customizer wrote.
                 string legacyKey = car.transform.name;
                 // Copies only when the GUID key has no save yet, so an existing GUID save is never
                 // overwritten. The legacy key is left in place.
-                if (!string.IsNullOrEmpty(legacyKey) && PlayerPrefs.HasKey(legacyKey) && !PlayerPrefs.HasKey(g))
-                    PlayerPrefs.SetString(g, PlayerPrefs.GetString(legacyKey));
+                if (!string.IsNullOrEmpty(legacyKey) && PlayerPrefs.HasKey(legacyKey) && !PlayerPrefs.HasKey(saveKey))
+                    PlayerPrefs.SetString(saveKey, PlayerPrefs.GetString(legacyKey));
             }
             // Written after migration, so the customizer is keyed to a save that already holds any
             // adopted data.
-            customizer.saveFileName = g;
+            customizer.saveFileName = saveKey;
         }
 
         /// <summary>Editor/runtime: rotate the GUID (forks ownership — destructive, intentional).</summary>
