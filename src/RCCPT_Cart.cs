@@ -27,7 +27,7 @@ namespace QualeVo.RCCP.Tuner
         public float clearcoatPayload = 1f;
         public bool finishStockPayload;
 
-        // Levelled upgrades (RCCPT_CartSlot.Levelled) — RCCPT_UpgradeKind value + rank path.
+        // Levelled upgrades (the RCCPT_CartSlot.Upgrade* slots) — RCCPT_UpgradeKind value + level path.
         public RCCPT_UpgradeKind upgradeKind;
         public int fromLevel;
         public int targetLevel;

@@ -118,7 +118,7 @@ namespace QualeVo.RCCP.Tuner
         // ------------------------------------------------------------------
         // Open / close
         // ------------------------------------------------------------------
-        /// <summary>Toggle from the model handle — ON mirrors the cart into a checkout review.</summary>
+        /// <summary>Toggle from the top bar's cart button — open mirrors the cart into a checkout review.</summary>
         public void Toggle() { SetOpen(!open); }
 
         public void SetOpen(bool state)

@@ -355,7 +355,7 @@ namespace QualeVo.RCCP.Tuner
                 return 0f;
 
             // customizationDataDefault is what the customizer captured as stock when
-            // it initialized - the honest "Default" for the Tunables inspector.
+            // it initialized - the honest default for the tuning panel's RESET.
             RCCP_CustomizationData defaults = customizer.CustomizationManager.customizationDataDefault;
             // When the defaults were never initialized, the current value is returned, so the
             // default shown matches what is live.

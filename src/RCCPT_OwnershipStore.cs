@@ -14,7 +14,7 @@ namespace QualeVo.RCCP.Tuner
     /// </summary>
     public class RCCPT_OwnershipStore
     {
-        /// <summary>Global owned key for the per-vehicle tuning quick-unlock (prereq for upgrades/finish).</summary>
+        /// <summary>Global owned key for the one-time, account-wide tuning unlock.</summary>
         public const string TuningUnlockKey = "tuning:unlock";
 
         private readonly RCCPT_SaveSystem save;

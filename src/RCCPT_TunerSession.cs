@@ -45,7 +45,7 @@ namespace QualeVo.RCCP.Tuner
         // RCCP Damage public flags we disabled (not null-guarded by RCCP itself); restored on close.
         private readonly List<Behaviour> snapDisabledDamageBehaviours = new List<Behaviour>();
 
-        // Hover hoisted to a field: invalidated only by change events.
+        // True while a hover preview shows on the car.
         private bool hoverActive;
 
         public event System.Action<RCCPT_Category> OnCategoryChanged;
@@ -139,7 +139,7 @@ namespace QualeVo.RCCP.Tuner
             // Both steps read vehicleGuid, so they must run after it is assigned above. Reconcile
             // may commit upgrade levels to the vehicle before any cart preview exists.
             ReconcileOwnedUpgrades();
-            ApplyCommittedPaintFinish();   // restore chrome/rainbow finish so the live preview matches the list
+            ApplyCommittedPaintFinish();   // restore the committed finish so the live preview matches the list
 
             cart.Clear();
             pendingTuningFloats.Clear();
@@ -275,7 +275,7 @@ namespace QualeVo.RCCP.Tuner
                 int ownedLevel = checkout.GetEffectiveOwnedLevel(vehicleGuid, candidate.upgradeKind);
                 if (candidate.targetLevel <= ownedLevel)
                 {
-                    adapter.CommitUpgrade(candidate.upgradeKind, candidate.targetLevel);   // owned rung: free, instant (even disabled atom = no-change)
+                    adapter.CommitUpgrade(candidate.upgradeKind, candidate.targetLevel);   // owned rung: free, instant
                     cart.Remove(candidate.slot);
                     ProjectCartOntoVehicle();
                     OnEquippedOwned?.Invoke();
@@ -324,7 +324,7 @@ namespace QualeVo.RCCP.Tuner
             // A price of zero or below counts as free.
             if (candidate.price <= 0 || checkout.IsEffectivelyOwnedGlobal(candidate.ownershipKey))
             {
-                // Free or owned: equipping is instant (game-accepted asymmetry).
+                // Free or owned: equipping is instant.
                 ApplyEntryCommit(candidate);
                 // Drops any staged item in the same slot, so the next projection does not paint it
                 // over the item just equipped.
@@ -472,7 +472,7 @@ namespace QualeVo.RCCP.Tuner
             // Does nothing while closed or unbound.
             if (vehicle == null || !adapter.IsValid) return;
             adapter.RevertAllToLoadout();
-            ApplyCommittedPaintFinish();   // chrome/rainbow is not a cart category — it always previews committed
+            ApplyCommittedPaintFinish();   // committed finish first; a staged PaintFinish entry below overrides it
             for (int i = 0; i < cart.Entries.Count; i++)
                 ApplyEntryPreview(cart.Entries[i]);
             foreach (var kv in pendingTuningFloats)
