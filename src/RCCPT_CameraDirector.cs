@@ -295,11 +295,12 @@ namespace QualeVo.RCCP.Tuner
             // 0.
             float dt = Time.unscaledDeltaTime;
 
-            // Idle auto-orbit after stillness, wrapped to -180..180 so the next drag's clamp
-            // does not jump:
+            // Idle auto-orbit after stillness, wrapped to -180..180 and held in the shot's yaw
+            // range so the next drag's clamp does not jump:
             if (currentShot.idleAutoOrbit && Time.unscaledTime - lastInputTime > idleSecondsBeforeAutoOrbit)
             {
-                orbitYawOffset = Mathf.DeltaAngle(0f, orbitYawOffset + currentShot.autoOrbitSpeed * dt);
+                orbitYawOffset = Mathf.Clamp(Mathf.DeltaAngle(0f, orbitYawOffset + currentShot.autoOrbitSpeed * dt),
+                    currentShot.orbitYawRange.x, currentShot.orbitYawRange.y);
             }
 
             Vector3 pos;
