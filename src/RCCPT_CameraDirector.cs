@@ -341,11 +341,11 @@ namespace QualeVo.RCCP.Tuner
 
             // Yaw 0 frames the vehicle's FRONT; negative yaw values move the
             // camera around its LEFT side.
-            float baseYaw = vehicle.transform.eulerAngles.y + 180f + currentShot.yawDeg + orbitYawOffset;
+            float yaw = vehicle.transform.eulerAngles.y + 180f + currentShot.yawDeg + orbitYawOffset;
             float pitch = Mathf.Clamp(currentShot.pitchDeg + orbitPitchOffset, currentShot.orbitPitchRange.x, currentShot.orbitPitchRange.y);
             float distance = extent * currentShot.distanceMul * zoom;
 
-            Vector3 offset = Quaternion.Euler(pitch, baseYaw, 0f) * (Vector3.back * distance);
+            Vector3 offset = Quaternion.Euler(pitch, yaw, 0f) * (Vector3.back * distance);
             pos = focus
                 + offset
                 + Vector3.up * (extent * currentShot.heightMul * 0.35f);

@@ -199,11 +199,11 @@ namespace QualeVo.RCCP.Tuner
             RCCPT_CartDrawer cart = go.AddComponent<RCCPT_CartDrawer>();
             Image drawer = Img("Drawer", go.transform, RCCPT_ThemeRole.PanelBg);
             cart.drawerRect = drawer.rectTransform;
-            Transform d = drawer.transform;
-            Text("Title", d, RCCPT_Strings.Cart, RCCPT_ThemeRole.HeadingText);
-            cart.rowContainer = Node("Rows", d).transform;
+            Transform drawerBody = drawer.transform;
+            Text("Title", drawerBody, RCCPT_Strings.Cart, RCCPT_ThemeRole.HeadingText);
+            cart.rowContainer = Node("Rows", drawerBody).transform;
 
-            GameObject rowTemplate = Img("RowTemplate", d, RCCPT_ThemeRole.CardBg).gameObject;
+            GameObject rowTemplate = Img("RowTemplate", drawerBody, RCCPT_ThemeRole.CardBg).gameObject;
             RCCPT_CartRow row = rowTemplate.AddComponent<RCCPT_CartRow>();
             row.nameText = Text("Name", rowTemplate.transform, "", RCCPT_ThemeRole.BodyText);
             row.priceText = Text("Price", rowTemplate.transform, "", RCCPT_ThemeRole.PriceText);
@@ -211,13 +211,13 @@ namespace QualeVo.RCCP.Tuner
             rowTemplate.SetActive(false);
             cart.rowTemplate = rowTemplate;
 
-            cart.emptyLabel = Text("Empty", d, RCCPT_Strings.CartEmpty, RCCPT_ThemeRole.DimText);
-            Text("TotalLabel", d, RCCPT_Strings.Total, RCCPT_ThemeRole.DimText);
-            cart.totalText = Text("Total", d, "", RCCPT_ThemeRole.PriceText);
-            cart.remainingLabel = Text("RemainingLabel", d, RCCPT_Strings.CartRemaining, RCCPT_ThemeRole.DimText);
-            cart.remainingText = Text("Remaining", d, "", RCCPT_ThemeRole.SuccessText);
-            cart.clearButton = Btn("Clear", d, RCCPT_Strings.ClearCart, RCCPT_ThemeRole.CardBg);
-            cart.checkoutButton = Btn("Checkout", d, RCCPT_Strings.Checkout, RCCPT_ThemeRole.AccentButton);
+            cart.emptyLabel = Text("Empty", drawerBody, RCCPT_Strings.CartEmpty, RCCPT_ThemeRole.DimText);
+            Text("TotalLabel", drawerBody, RCCPT_Strings.Total, RCCPT_ThemeRole.DimText);
+            cart.totalText = Text("Total", drawerBody, "", RCCPT_ThemeRole.PriceText);
+            cart.remainingLabel = Text("RemainingLabel", drawerBody, RCCPT_Strings.CartRemaining, RCCPT_ThemeRole.DimText);
+            cart.remainingText = Text("Remaining", drawerBody, "", RCCPT_ThemeRole.SuccessText);
+            cart.clearButton = Btn("Clear", drawerBody, RCCPT_Strings.ClearCart, RCCPT_ThemeRole.CardBg);
+            cart.checkoutButton = Btn("Checkout", drawerBody, RCCPT_Strings.Checkout, RCCPT_ThemeRole.AccentButton);
             cart.checkoutLabel = cart.checkoutButton.transform.Find("Label").GetComponent<TMP_Text>();
 
             GameObject confirm = Img("Confirm", go.transform, RCCPT_ThemeRole.LockOverlay).gameObject;
@@ -283,7 +283,7 @@ namespace QualeVo.RCCP.Tuner
             return go;
         }
 
-        static void Theme(GameObject go, RCCPT_ThemeRole? role)
+        static void AddThemeBinder(GameObject go, RCCPT_ThemeRole? role)
         {
             if (role.HasValue) go.AddComponent<RCCPT_ThemeBinder>().role = role.Value;
         }
@@ -291,7 +291,7 @@ namespace QualeVo.RCCP.Tuner
         static Image Img(string name, Transform parent, RCCPT_ThemeRole? role)
         {
             Image image = Node(name, parent).AddComponent<Image>();
-            Theme(image.gameObject, role);
+            AddThemeBinder(image.gameObject, role);
             return image;
         }
 
@@ -299,7 +299,7 @@ namespace QualeVo.RCCP.Tuner
         {
             TMP_Text label = Node(name, parent).AddComponent<TextMeshProUGUI>();
             label.text = text;
-            Theme(label.gameObject, role);
+            AddThemeBinder(label.gameObject, role);
             return label;
         }
 

@@ -266,10 +266,10 @@ namespace QualeVo.RCCP.Tuner
             }
             if (checkoutButton != null)
             {
-                bool has = entries.Count > 0;
+                bool hasEntries = entries.Count > 0;
                 // econOn is false when Controller is null, so the Controller access after it is
                 // not reached; a null Wallet leaves the checkout disabled.
-                checkoutButton.interactable = has && econOn && Controller.Wallet != null
+                checkoutButton.interactable = hasEntries && econOn && Controller.Wallet != null
                                               && Controller.Wallet.CanAfford(session.CartTotalEffective);
                 if (checkoutLabel != null) checkoutLabel.text = RCCPT_Strings.Checkout;
             }

@@ -55,11 +55,11 @@ namespace QualeVo.RCCP.Tuner
 
         protected override string DeriveDefaultId(int index)
         {
-            Material m = entries[index].material;
+            Material material = entries[index].material;
             // Used only for empty ids; renaming the material later does not change an id already
             // assigned. Example: "Red Stripe" gives "decal_red_stripe", and a null material at
             // index 3 gives "decal_3".
-            return "decal_" + (m != null ? m.name.Replace(' ', '_').ToLowerInvariant() : index.ToString());
+            return "decal_" + (material != null ? material.name.Replace(' ', '_').ToLowerInvariant() : index.ToString());
         }
     }
 }

@@ -891,11 +891,11 @@ namespace QualeVo.RCCP.Tuner
 
             // Re-apply the committed levels of the other kinds, so previews of them are
             // not saved along with this one.
-            RCCP_CustomizationLoadout ownedLoadout = customizer.GetLoadout();
-            int engineLevel = ownedLoadout.engineLevel;
-            int brakeLevel = ownedLoadout.brakeLevel;
-            int handlingLevel = ownedLoadout.handlingLevel;
-            int speedLevel = ownedLoadout.speedLevel;
+            RCCP_CustomizationLoadout loadout = customizer.GetLoadout();
+            int engineLevel = loadout.engineLevel;
+            int brakeLevel = loadout.brakeLevel;
+            int handlingLevel = loadout.handlingLevel;
+            int speedLevel = loadout.speedLevel;
 
             // Each kind other than the one being committed is reset to its committed level.
             // UpdateLoadout then records only this kind's new level. For example, an engine
@@ -910,7 +910,7 @@ namespace QualeVo.RCCP.Tuner
 
             // Reuses the loadout instance read above, so the levels captured earlier and the
             // record being updated are the same object.
-            ownedLoadout.UpdateLoadout(customizer.UpgradeManager);
+            loadout.UpdateLoadout(customizer.UpgradeManager);
             customizer.Save();
         }
 

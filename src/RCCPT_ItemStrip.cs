@@ -341,22 +341,22 @@ namespace QualeVo.RCCP.Garage
                 RCCPT_CatalogEntryBase entry = catalog.GetEntryAt(i);
                 // The paint catalog lists its swatches, then its finishes; each mode shows its own kind.
                 if (entry == null || (entry is RCCPT_PaintCatalog.FinishEntry) != (slot == RCCPT_CartSlot.PaintFinish)) continue;
-                RCCPT_CartEntry c = FromEntry(catalog, entry, slot);
+                RCCPT_CartEntry candidate = FromEntry(catalog, entry, slot);
                 switch (entry)
                 {
-                    case RCCPT_PaintCatalog.Entry paint: c.colorPayload = paint.color; break;
+                    case RCCPT_PaintCatalog.Entry paint: candidate.colorPayload = paint.color; break;
                     case RCCPT_PaintCatalog.FinishEntry finish:
-                        c.metallicPayload = finish.metallic;
-                        c.smoothnessPayload = finish.smoothness;
-                        c.clearcoatPayload = finish.clearcoat;
+                        candidate.metallicPayload = finish.metallic;
+                        candidate.smoothnessPayload = finish.smoothness;
+                        candidate.clearcoatPayload = finish.clearcoat;
                         break;
-                    case RCCPT_WheelCatalog.Entry wheel: c.indexPayload = wheel.wheelIndex; break;
-                    case RCCPT_SpoilerCatalog.Entry spoiler: c.indexPayload = spoiler.index; break;
-                    case RCCPT_SirenCatalog.Entry siren: c.indexPayload = siren.index; break;
-                    case RCCPT_DecalCatalog.Entry decal: c.materialPayload = decal.material; break;
-                    case RCCPT_NeonCatalog.Entry neon: c.materialPayload = neon.material; break;
+                    case RCCPT_WheelCatalog.Entry wheel: candidate.indexPayload = wheel.wheelIndex; break;
+                    case RCCPT_SpoilerCatalog.Entry spoiler: candidate.indexPayload = spoiler.index; break;
+                    case RCCPT_SirenCatalog.Entry siren: candidate.indexPayload = siren.index; break;
+                    case RCCPT_DecalCatalog.Entry decal: candidate.materialPayload = decal.material; break;
+                    case RCCPT_NeonCatalog.Entry neon: candidate.materialPayload = neon.material; break;
                 }
-                list.Add(c);
+                list.Add(candidate);
             }
         }
 
@@ -415,52 +415,52 @@ namespace QualeVo.RCCP.Garage
                 || slot == RCCPT_CartSlot.UpgradeHandling || slot == RCCPT_CartSlot.UpgradeSpeed;
         }
 
-        private RCCPT_ItemCard.ItemVisualState ResolveState(RCCPT_CartEntry c)
+        private RCCPT_ItemCard.ItemVisualState ResolveState(RCCPT_CartEntry candidate)
         {
-            RCCPT_CartEntry inCart = session.Cart.Get(c.slot);
-            if (inCart != null && inCart.entryId == c.entryId) return RCCPT_ItemCard.ItemVisualState.InCart;
-            if (IsEquipped(c)) return RCCPT_ItemCard.ItemVisualState.Equipped;
+            RCCPT_CartEntry inCart = session.Cart.Get(candidate.slot);
+            if (inCart != null && inCart.entryId == candidate.entryId) return RCCPT_ItemCard.ItemVisualState.InCart;
+            if (IsEquipped(candidate)) return RCCPT_ItemCard.ItemVisualState.Equipped;
 
             RCCPT_CheckoutService checkout = Controller.Checkout;
-            bool owned = IsUpgrade(c.slot)
-                ? c.targetLevel <= checkout.GetEffectiveOwnedLevel(session.VehicleGuid, c.upgradeKind)
-                : c.price <= 0 || checkout.IsEffectivelyOwnedGlobal(c.ownershipKey);
+            bool owned = IsUpgrade(candidate.slot)
+                ? candidate.targetLevel <= checkout.GetEffectiveOwnedLevel(session.VehicleGuid, candidate.upgradeKind)
+                : candidate.price <= 0 || checkout.IsEffectivelyOwnedGlobal(candidate.ownershipKey);
             if (owned) return RCCPT_ItemCard.ItemVisualState.Owned;
 
-            int effective = Economy != null ? Economy.GetEffectivePrice(c.price) : c.price;
+            int effective = Economy != null ? Economy.GetEffectivePrice(candidate.price) : candidate.price;
             if (!Controller.Wallet.CanAfford(effective)) return RCCPT_ItemCard.ItemVisualState.Unaffordable;
             return RCCPT_ItemCard.ItemVisualState.Unowned;
         }
 
         /// <summary>True when the car's committed loadout shows this candidate.</summary>
-        private bool IsEquipped(RCCPT_CartEntry c)
+        private bool IsEquipped(RCCPT_CartEntry candidate)
         {
             RCCPT_CustomizerAdapter adapter = Controller.Adapter;
-            switch (c.slot)
+            switch (candidate.slot)
             {
                 case RCCPT_CartSlot.Paint:
                 {
                     Color current = adapter.GetCurrentPaint();
                     return adapter.HasPaint()
-                        && Mathf.Abs(current.r - c.colorPayload.r) < 0.004f
-                        && Mathf.Abs(current.g - c.colorPayload.g) < 0.004f
-                        && Mathf.Abs(current.b - c.colorPayload.b) < 0.004f;
+                        && Mathf.Abs(current.r - candidate.colorPayload.r) < 0.004f
+                        && Mathf.Abs(current.g - candidate.colorPayload.g) < 0.004f
+                        && Mathf.Abs(current.b - candidate.colorPayload.b) < 0.004f;
                 }
                 case RCCPT_CartSlot.PaintFinish:
                 {
                     RCCPT_VehicleFinishRecord record = session.GetCommittedPaintFinish();
                     bool custom = record != null && record.active;
-                    return c.finishStockPayload ? !custom : custom && record.finishId == c.entryId;
+                    return candidate.finishStockPayload ? !custom : custom && record.finishId == candidate.entryId;
                 }
-                case RCCPT_CartSlot.Wheels: return adapter.GetCurrentWheel() == c.indexPayload;
-                case RCCPT_CartSlot.Spoiler: return adapter.GetCurrentSpoiler() == c.indexPayload;
-                case RCCPT_CartSlot.Siren: return adapter.GetCurrentSiren() == c.indexPayload;
-                case RCCPT_CartSlot.Neon: return adapter.GetCurrentNeon() == c.materialPayload;
-                case RCCPT_CartSlot.DecalFront: return adapter.GetCurrentDecal(RCCPT_DecalLocation.Front) == c.materialPayload;
-                case RCCPT_CartSlot.DecalBack: return adapter.GetCurrentDecal(RCCPT_DecalLocation.Back) == c.materialPayload;
-                case RCCPT_CartSlot.DecalLeft: return adapter.GetCurrentDecal(RCCPT_DecalLocation.Left) == c.materialPayload;
-                case RCCPT_CartSlot.DecalRight: return adapter.GetCurrentDecal(RCCPT_DecalLocation.Right) == c.materialPayload;
-                default: return IsUpgrade(c.slot) && adapter.GetUpgradeLevel(c.upgradeKind) == c.targetLevel;
+                case RCCPT_CartSlot.Wheels: return adapter.GetCurrentWheel() == candidate.indexPayload;
+                case RCCPT_CartSlot.Spoiler: return adapter.GetCurrentSpoiler() == candidate.indexPayload;
+                case RCCPT_CartSlot.Siren: return adapter.GetCurrentSiren() == candidate.indexPayload;
+                case RCCPT_CartSlot.Neon: return adapter.GetCurrentNeon() == candidate.materialPayload;
+                case RCCPT_CartSlot.DecalFront: return adapter.GetCurrentDecal(RCCPT_DecalLocation.Front) == candidate.materialPayload;
+                case RCCPT_CartSlot.DecalBack: return adapter.GetCurrentDecal(RCCPT_DecalLocation.Back) == candidate.materialPayload;
+                case RCCPT_CartSlot.DecalLeft: return adapter.GetCurrentDecal(RCCPT_DecalLocation.Left) == candidate.materialPayload;
+                case RCCPT_CartSlot.DecalRight: return adapter.GetCurrentDecal(RCCPT_DecalLocation.Right) == candidate.materialPayload;
+                default: return IsUpgrade(candidate.slot) && adapter.GetUpgradeLevel(candidate.upgradeKind) == candidate.targetLevel;
             }
         }
     }

@@ -305,10 +305,10 @@ namespace QualeVo.RCCP.Tuner
             // A null paidWheel fails the check outright. Otherwise the radius after close must
             // equal the radius after purchase within 0.0005, and the saved loadout wheel index
             // must match the bought index.
-            bool committed = paidWheel != null && wheelCommitted
+            bool survivesClose = paidWheel != null && wheelCommitted
                              && Mathf.Abs(radiusAfterClose - radiusAfterBuy) < 0.0005f
                              && loadoutIndexAfterClose == paidWheel.indexPayload;
-            Assert("wheel-commit-survives-close", committed,
+            Assert("wheel-commit-survives-close", survivesClose,
                    "committed=" + wheelCommitted + " beforeBuy=" + radiusBeforeBuy + " afterBuy=" + radiusAfterBuy +
                    " afterClose=" + radiusAfterClose + " loadoutWheel=" + loadoutIndexAfterClose + " radiusChangedOnBuy=" + (Mathf.Abs(radiusAfterBuy - radiusBeforeBuy) > 0.0005f));
 
@@ -541,12 +541,12 @@ namespace QualeVo.RCCP.Tuner
                               && controller.Session.Cart.Get(RCCPT_CartSlot.Paint).entryId == RCCPT_PaintCatalog.CustomColorEntryId;
                 RCCPT_PurchaseResult customResult = controller.Session.Checkout();
                 yield return new WaitForSeconds(0.2f);
-                Color customApplied = controller.Adapter.GetCurrentPaint();
+                Color appliedPaint = controller.Adapter.GetCurrentPaint();
                 // Only RGB is compared, with a tolerance of 0.02, since the material may store the
                 // color with slight precision loss.
-                bool colorApplied = Mathf.Abs(customApplied.r - customColor.r) < 0.02f
-                                    && Mathf.Abs(customApplied.g - customColor.g) < 0.02f
-                                    && Mathf.Abs(customApplied.b - customColor.b) < 0.02f;
+                bool colorApplied = Mathf.Abs(appliedPaint.r - customColor.r) < 0.02f
+                                    && Mathf.Abs(appliedPaint.g - customColor.g) < 0.02f
+                                    && Mathf.Abs(appliedPaint.b - customColor.b) < 0.02f;
                 bool unlockOwned = controller.Ownership.IsOwnedGlobal(paintCatalog.CustomColorOwnershipKey);
 
                 // Second color shifts instantly.
@@ -586,9 +586,9 @@ namespace QualeVo.RCCP.Tuner
                 RCCPT_PurchaseResult finishResult = controller.Session.Checkout();
                 yield return new WaitForSeconds(0.2f);
 
-                bool materialApplied = controller.Adapter.TryGetAppliedFinish(out float appliedM, out float appliedS)
-                                       && Mathf.Abs(appliedM - finish.metallic) < 0.005f
-                                       && Mathf.Abs(appliedS - finish.smoothness) < 0.005f;
+                bool materialApplied = controller.Adapter.TryGetAppliedFinish(out float appliedMetallic, out float appliedSmoothness)
+                                       && Mathf.Abs(appliedMetallic - finish.metallic) < 0.005f
+                                       && Mathf.Abs(appliedSmoothness - finish.smoothness) < 0.005f;
                 RCCPT_VehicleFinishRecord record = controller.Session.GetCommittedPaintFinish();
                 bool recordWritten = record != null && record.active && record.finishId == finish.id;
                 bool persisted = false;

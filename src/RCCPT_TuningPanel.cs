@@ -185,11 +185,11 @@ namespace QualeVo.RCCP.Tuner
                 if (slider != null)
                 {
                     // suspension-distance clamp to >= 0.05
-                    bool distance = def.kind == RCCPT_TuningFloatKind.FrontSuspensionDistance
+                    bool isSuspensionDistance = def.kind == RCCPT_TuningFloatKind.FrontSuspensionDistance
                                  || def.kind == RCCPT_TuningFloatKind.RearSuspensionDistance;
                     // Only the slider floor is raised; for example a catalog min of 0 becomes
                     // 0.05, while other kinds keep def.min unchanged.
-                    slider.minValue = distance ? Mathf.Max(RCCPT_CustomizerAdapter.MinSuspensionDistance, def.min) : def.min;
+                    slider.minValue = isSuspensionDistance ? Mathf.Max(RCCPT_CustomizerAdapter.MinSuspensionDistance, def.min) : def.min;
                     slider.maxValue = def.max;
 
                     // Copied into a local so each listener keeps its own row's kind.
@@ -312,11 +312,11 @@ namespace QualeVo.RCCP.Tuner
                 if (slider == null) continue;
                 if (!Enum.TryParse(sliderRows[i].name.Substring("Slider_".Length), out RCCPT_TuningFloatKind kind)) continue;
 
-                float def = Controller.Adapter.GetTuningFloatDefault(kind);
+                float defaultValue = Controller.Adapter.GetTuningFloatDefault(kind);
                 // Setting value directly fires onValueChanged, so each default is staged as
                 // pending and the label updates; defaults outside the slider range are clamped
                 // first.
-                slider.value = Mathf.Clamp(def, slider.minValue, slider.maxValue);
+                slider.value = Mathf.Clamp(defaultValue, slider.minValue, slider.maxValue);
             }
         }
 

@@ -188,12 +188,12 @@ namespace QualeVo.RCCP.Tuner
             if (musicActive && musicSource != null)
             {
                 float target = musicOn ? musicVolume : 0f;
-                float speed = musicOn ? musicFadeIn : musicFadeOut;
+                float fadeSeconds = musicOn ? musicFadeIn : musicFadeOut;
                 // The step rate is full scale divided by seconds, so fades take about the set time
                 // from full volume; for example 0.55 over 1.2 s moves about 0.46 per second. A
                 // zero or negative time jumps in one frame, and the 0.01 floor keeps a zero music
                 // volume from stalling.
-                float maxStep = speed > 0f ? Mathf.Max(musicVolume, 0.01f) / speed : float.MaxValue;
+                float maxStep = fadeSeconds > 0f ? Mathf.Max(musicVolume, 0.01f) / fadeSeconds : float.MaxValue;
                 musicSource.volume = Mathf.MoveTowards(musicSource.volume, target, maxStep * Time.unscaledDeltaTime);
                 if (!musicOn && musicSource.volume <= 0f)
                 {

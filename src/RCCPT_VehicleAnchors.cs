@@ -108,10 +108,10 @@ namespace QualeVo.RCCP.Tuner
             }
             Vector3 center = worldBounds.center;
             float sign = front ? 1f : -1f;
-            float zOffset = Length * 0.32f * sign;
+            float forwardOffset = Length * 0.32f * sign;
             // Without wheel models, the focus is taken about a third of the length toward that
             // axle and 0.3 of the height below the centre.
-            return center + vehicle.transform.forward * zOffset + Vector3.down * (worldBounds.size.y * 0.3f);
+            return center + vehicle.transform.forward * forwardOffset + Vector3.down * (worldBounds.size.y * 0.3f);
         }
 
         private Vector3 SpoilerFocus()
@@ -119,11 +119,11 @@ namespace QualeVo.RCCP.Tuner
             RCCP_Customizer customizer = vehicle.Customizer;
             if (customizer != null && customizer.SpoilerManager != null)
             {
-                RCCP_VehicleUpgrade_SpoilerManager spoiler = customizer.SpoilerManager;
+                RCCP_VehicleUpgrade_SpoilerManager spoilerManager = customizer.SpoilerManager;
                 // Only a valid, non-null selected spoiler is framed; otherwise the focus goes
                 // above the rear anchor.
-                if (spoiler.spoilers != null && spoiler.spoilerIndex >= 0 && spoiler.spoilerIndex < spoiler.spoilers.Length && spoiler.spoilers[spoiler.spoilerIndex] != null)
-                    return spoiler.spoilers[spoiler.spoilerIndex].transform.position;
+                if (spoilerManager.spoilers != null && spoilerManager.spoilerIndex >= 0 && spoilerManager.spoilerIndex < spoilerManager.spoilers.Length && spoilerManager.spoilers[spoilerManager.spoilerIndex] != null)
+                    return spoilerManager.spoilers[spoilerManager.spoilerIndex].transform.position;
             }
             return Focus(RCCPT_ShotKind.Rear) + Vector3.up * (worldBounds.size.y * 0.3f);
         }
