@@ -99,9 +99,9 @@ namespace QualeVo.RCCP.Tuner
 
             Camera source = null;
             sourceRigRoot = null;
-            if (RCCP_Singleton<RCCP_SceneManager>.Instance != null && RCCP_Singleton<RCCP_SceneManager>.Instance.activePlayerCamera != null)
+            if (RCCP_SceneManager.Instance != null && RCCP_SceneManager.Instance.activePlayerCamera != null)
             {
-                RCCP_Camera rccpCamera = RCCP_Singleton<RCCP_SceneManager>.Instance.activePlayerCamera;
+                RCCP_Camera rccpCamera = RCCP_SceneManager.Instance.activePlayerCamera;
                 source = rccpCamera.actualCamera;
                 sourceRigRoot = rccpCamera.gameObject;
             }
@@ -303,10 +303,7 @@ namespace QualeVo.RCCP.Tuner
                     currentShot.orbitYawRange.x, currentShot.orbitYawRange.y);
             }
 
-            Vector3 pos;
-            Quaternion rot;
-            float fov;
-            ComputeShotPose(out pos, out rot, out fov);
+            ComputeShotPose(out Vector3 pos, out Quaternion rot, out float fov);
 
             if (blendT < 1f)
             {

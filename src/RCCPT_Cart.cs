@@ -54,8 +54,7 @@ namespace QualeVo.RCCP.Tuner
 
         public RCCPT_CartEntry Get(RCCPT_CartSlot slot)
         {
-            RCCPT_CartEntry entry;
-            entriesBySlot.TryGetValue(slot, out entry);
+            entriesBySlot.TryGetValue(slot, out RCCPT_CartEntry entry);
             return entry;
         }
 
@@ -64,8 +63,7 @@ namespace QualeVo.RCCP.Tuner
         public void AddOrReplace(RCCPT_CartEntry entry)
         {
             if (entry == null) return;
-            RCCPT_CartEntry existing;
-            if (entriesBySlot.TryGetValue(entry.slot, out existing))
+            if (entriesBySlot.TryGetValue(entry.slot, out RCCPT_CartEntry existing))
             {
                 int index = ordered.IndexOf(existing);
                 // A replacement keeps the original entry's position in the list, so the display
@@ -80,8 +78,7 @@ namespace QualeVo.RCCP.Tuner
 
         public bool Remove(RCCPT_CartSlot slot)
         {
-            RCCPT_CartEntry existing;
-            if (!entriesBySlot.TryGetValue(slot, out existing)) return false;
+            if (!entriesBySlot.TryGetValue(slot, out RCCPT_CartEntry existing)) return false;
             entriesBySlot.Remove(slot);
             ordered.Remove(existing);
             if (OnChanged != null) OnChanged();

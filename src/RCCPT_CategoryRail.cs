@@ -93,14 +93,12 @@ namespace QualeVo.RCCP.Tuner
                 }
 
                 Button buttonComponent = button.GetComponent<Button>();
-                // Copy into a local so the click lambda keeps this iteration's category.
-                RCCPT_Category captured = category;
                 if (buttonComponent != null)
                 {
                     // The clone copies the template's persistent listeners; clearing them makes
                     // this the only handler on the button.
                     buttonComponent.onClick.RemoveAllListeners();
-                    buttonComponent.onClick.AddListener(() => session.SetCategory(captured));
+                    buttonComponent.onClick.AddListener(() => session.SetCategory(category));
                 }
 
                 buttons.Add(button);

@@ -186,8 +186,7 @@ namespace QualeVo.RCCP.Garage
             {
                 foreach (RCCPT_DecalLocation location in System.Enum.GetValues(typeof(RCCPT_DecalLocation)))
                 {
-                    RCCPT_DecalLocation captured = location;
-                    AddModeButton("DecalLocation_" + location, location.ToString().ToUpperInvariant(), decalLocation == location, () => SetDecalLocation(captured));
+                    AddModeButton("DecalLocation_" + location, location.ToString().ToUpperInvariant(), decalLocation == location, () => SetDecalLocation(location));
                 }
             }
         }

@@ -650,11 +650,11 @@ namespace QualeVo.RCCP.Tuner
 
             bool overridesApplied = vehicle.canControl
                                     && vehicle.Engine != null && vehicle.Engine.engineRunning
-                                    && RCCP_Singleton<RCCP_SceneManager>.Instance != null
-                                    && RCCP_Singleton<RCCP_SceneManager>.Instance.activePlayerVehicle == vehicle;
+                                    && RCCP_SceneManager.Instance != null
+                                    && RCCP_SceneManager.Instance.activePlayerVehicle == vehicle;
             Assert("post-exit-overrides", overridesApplied,
                    "canControl=" + vehicle.canControl + " engine=" + (vehicle.Engine != null && vehicle.Engine.engineRunning) +
-                   " registered=" + (RCCP_Singleton<RCCP_SceneManager>.Instance != null && RCCP_Singleton<RCCP_SceneManager>.Instance.activePlayerVehicle == vehicle));
+                   " registered=" + (RCCP_SceneManager.Instance != null && RCCP_SceneManager.Instance.activePlayerVehicle == vehicle));
 
             // The controller's exit flags are restored so the probe leaves its settings as it
             // found them.

@@ -290,8 +290,7 @@ namespace QualeVo.RCCP.Tuner
         /// <summary>Creates a minimal EventSystem if the scene doesn't already have one.</summary>
         public static void EnsureEventSystem()
         {
-            Object existing = UnityEngine.Object.FindAnyObjectByType<EventSystem>();
-            if (existing != null) return;
+            if (FindAnyObjectByType<EventSystem>() != null) return;
 
             var go = new GameObject("EventSystem");
             go.AddComponent<EventSystem>();
