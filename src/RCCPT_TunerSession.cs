@@ -42,7 +42,7 @@ namespace QualeVo.RCCP.Tuner
         private readonly Dictionary<RCCPT_TuningColorKind, Color> pendingTuningColors = new Dictionary<RCCPT_TuningColorKind, Color>();
         private RCCPT_Category currentCategory;
 
-        // RCCP Damage public flags we disabled (not null-guarded by RCCP itself); restored on close.
+        // RCCP damage behaviours the session disabled; re-enabled on close.
         private readonly List<Behaviour> snapDisabledDamageBehaviours = new List<Behaviour>();
 
         // True while a hover preview shows on the car.

@@ -19,7 +19,7 @@ namespace QualeVo.RCCP.Tuner
         /// <summary>Wallet balance.</summary>
         public int balance;
         /// <summary>
-        /// Stays false in a fresh record; nothing shown sets it.
+        /// False in a fresh record; set once the starting balance has been seeded.
         /// </summary>
         public bool initialized;
 
